@@ -1,0 +1,7 @@
+namespace PelriRix
+{
+	public interface ICustomWindow
+	{
+		void SetIsDontShowAgain(bool isDontShowAgain);
+	}
+}

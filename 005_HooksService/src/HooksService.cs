@@ -1,0 +1,98 @@
+using System.ServiceProcess;
+using HooksService.Model.Wrappers;
+using HooksService.Native;
+using HooksService.Controllers.Interfaces;
+using HooksService.Model;
+using HooksService.Controllers;
+using System;
+using HooksService.Model.Interfaces;
+using static NetComLibrary.Library;
+using HooksService.Model.Wrappers.Interfaces;
+
+namespace HooksService
+{
+    public partial class HooksService : ServiceBase
+    {
+        private IServiceController controller;
+
+        private readonly string configFolder = "%TEMP%\\IXVEVO Inc\\HPCLKDRV\\";
+        private readonly string logFile = "HPDrvExtSvc.log";
+        private readonly string configFile = "HPDrvExtSvc.cfg";
+
+        public HooksService()
+        {
+            InitializeComponent();
+            this.AutoLog = false;
+            
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            var kernel32 = new Native.Kernel32();
+            var userenv = new Native.Userenv();
+            var advapi = new Native.Advapi32();
+            var regWrapper = new RegistryWrapper();
+            var httpWrapper = new HttpGetWrapper();
+            var nclWrapper = new NetComLibraryWrapper();
+            var fileWrapper = new FileWrapper();
+            var envWrapper = new EnvironmentWrapper();
+            var dirWrapper = new DirectoryWrapper();
+            var pathWrapper = new PathWrapper();
+            var procWrapper = new ProcessWrapper();
+
+            var jh = new JsonHelper();
+            var xmlMan = new XmlManager();
+            var fileMan = new FileManager(fileWrapper, dirWrapper, pathWrapper, envWrapper);
+            var confMan = new ConfigManager(fileMan, xmlMan, configFolder, configFile);
+            var logger = new FileLogger(fileMan, confMan, logFile);
+            var loopback = new LoopbackEnabler(logger, procWrapper);
+
+
+            
+            var identityMan = new IdentityManager(logger, kernel32, advapi);
+            var launchMan = new LaunchManager(logger, advapi, userenv, identityMan);
+            var versionCheck = new ClickVersionChecker(regWrapper, identityMan);
+            var installer = new ClickDownloader(logger, launchMan, envWrapper, identityMan);
+            var launcher = new ClickLauncher(logger, launchMan);
+            var productStatusChecker = new PreviewStatusChecker(fileMan, envWrapper, identityMan, jh, logger);
+            var swlsManager = new SWLSManager(httpWrapper, jh);
+            var installerAgainChecker = new DontShowDownloaderAgainChecker(identityMan, logger, envWrapper, fileWrapper);
+
+
+            var model = new ServiceModel(versionCheck,
+                                         installer,
+                                         launcher,
+                                         swlsManager,
+                                         productStatusChecker,
+                                         installerAgainChecker);
+
+            confMan.LoadConfig();
+            LogLevel loglevel = confMan.ParseLevel(confMan.GetConfigValue("LogLevel"));
+            
+            
+            logger.SetLogLevel(loglevel);
+            
+            logger.LogInfo("Service starting...");
+            loopback.EnableLoopbackForPSA();
+
+            try
+            {
+                this.controller = new Controllers.ServiceController(model, nclWrapper, logger);
+                this.controller.Setup();            
+            }
+            catch(Exception exc)
+            {
+                logger.LogException(exc);
+            }
+        }
+
+        protected override void OnStop()
+        {
+            if(this.controller != null)
+            {
+                this.controller.Dispose();
+                 this.controller = null;
+            }
+        }
+    }
+}

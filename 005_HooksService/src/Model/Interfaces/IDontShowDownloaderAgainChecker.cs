@@ -1,0 +1,7 @@
+namespace HooksService.Model.Interfaces
+{
+    public interface IDontShowDownloaderAgainChecker
+    {
+        bool IsDontShowAgain(string user, string param);
+    }
+}

@@ -1,0 +1,7 @@
+namespace HooksService.Model.Interfaces
+{
+    public interface IDownloader
+    {
+        void RunDownloader(string user, string param);
+    }
+}

@@ -1,0 +1,7 @@
+namespace HooksService.Model.Interfaces
+{
+    public interface ILauncher
+    {
+        void LaunchWithParam(string user, string param);
+    }
+}

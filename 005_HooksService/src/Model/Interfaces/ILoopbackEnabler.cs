@@ -1,0 +1,7 @@
+namespace HooksService.Model.Interfaces
+{
+    public interface ILoopbackEnabler
+    {
+        void EnableLoopbackForPSA();
+    }
+}

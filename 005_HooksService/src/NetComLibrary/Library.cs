@@ -1,0 +1,41 @@
+using System.Runtime.InteropServices;
+
+namespace NetComLibrary
+{
+    public class Library
+    {
+        private const string DllName = "hpincl.dll";
+
+        public enum NetComError : int
+        {
+            None = 0,
+            SocketError = 1,
+            SecurityError = 2,
+            Unauthorized = 3,
+            UnknownEndpoint = 4,
+            InvalidServerId = 5,
+        }
+
+        [DllImport(DllName, EntryPoint = "CallRemoteCodeManaged", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        public static extern string CallRemoteCode(ushort port, string name, string param);
+
+        [DllImport(DllName, EntryPoint = "CreateServer", CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint CreateServer(ushort port);
+
+        [DllImport(DllName, EntryPoint = "AddEndpointManaged", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int AddEndpoint(uint port, string name, EndpointDelegate callback);
+
+        [DllImport(DllName, EntryPoint = "StartServer", CallingConvention = CallingConvention.Cdecl)]
+        public static extern NetComError StartServer(uint id);
+
+        [DllImport(DllName, EntryPoint = "StopServer", CallingConvention = CallingConvention.Cdecl)]
+        public static extern NetComError StopServer(uint id);
+
+        [DllImport(DllName, EntryPoint = "DestroyServer", CallingConvention = CallingConvention.Cdecl)]
+        public static extern NetComError DestroyServer(uint id);
+
+        [DllImport(DllName, EntryPoint = "SetLogCallbackManaged", CallingConvention = CallingConvention.Cdecl)]
+        public static extern void SetLogCallback(LogCallbackDelegate id);
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.IO;
+
+namespace CheckFirmware
+{
+    /// <summary>
+    /// Decides whether a printer's firmware is older than the version listed for its model in a
+    /// local JSON file.
+    /// </summary>
+    public class CheckFirmware
+    {
+        internal class Printer
+        {
+            public string ModelName { get; set; }
+            public string FirmwareVersion { get; set; }
+            public string Culture { get; set; }
+        }
+
+        /// <summary>
+        /// This is a relative path, so it is resolved against the current working directory.
+        /// </summary>
+        private static readonly string jsonFilePath = "printers.json";
+
+        public static bool UpdateNeeded(string modelName, string firmwareVersion, string culture)
+        {
+            var printers = JsonSerializer.Deserialize<List<Printer>>(File.ReadAllText(jsonFilePath));
+            bool needsUpdate = false;
+
+            foreach (var printer in printers)
+            {
+                // The first entry matching the model and either the same culture or "Global" wins;
+                // later entries are ignored.
+                if (printer.ModelName.Equals(modelName))
+                {
+                    if (printer.Culture.Equals(culture) || printer.Culture == "Global")
+                    {
+                        // An update is needed when the listed version sorts after the printer's
+                        // version by ordinal string order; for example "2.10" sorts before "2.9",
+                        // so the comparison is character by character, not numeric.
+                        needsUpdate = string.Compare(printer.FirmwareVersion, firmwareVersion, StringComparison.Ordinal) > 0;
+                        break;
+                    }
+                }
+            }
+            // False when no entry matches.
+            return needsUpdate;
+        }
+    }
+}
