@@ -29,7 +29,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Utilities
         HKeyCurrentUser,
         HKeyLocalMachine,
         HKeyUsers,
-        HKeyCurrentConfig
+        HKeyCurrentConfig,
+        /// <summary>
+        /// The local machine hive in its 64-bit view.
+        /// </summary>
+        LocalMachine_HKLAM_64
     }
 
 

@@ -1,5 +1,5 @@
 using System;
-using MeaMod.DNS.Multicast;
+using Makaretu.Dns;
 using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Wrappers.Interfaces;
 
 namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Wrappers
