@@ -1,6 +1,7 @@
-using System.Linq;
+using System.Collections.Generic;
 using System.Net;
 using System.Threading;
+using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Discovery;
 using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Wrappers;
 using Makaretu.Dns;
 using Xunit;
@@ -10,42 +11,34 @@ namespace Libraries.Tests
     public class MulticastDnsTests
     {
         [Fact]
-        public void ReceivesTheAnswerOfAnIppPrinterAnnouncedOnTheNetwork()
+        public void DiscoversEachIppPrinterThatAnswersOnTheNetworkOnce()
         {
-            var received = new ManualResetEventSlim();
-            string instance = null;
-            var printer = new ServiceProfile("plotter1", "_ipp._tcp", 631, new[] { IPAddress.Loopback });
+            var found = new List<PrinterEventArgs>();
+            var printer = new ServiceProfile("plotter1", "_ipp._tcp", 631, new[] { IPAddress.Parse("127.0.0.1") });
+            printer.AddProperty("ty", "DesignJet T650");
             using (var responder = new ServiceDiscovery())
             {
                 responder.Advertise(printer);
-                var discovery = new MulticastDns();
-                discovery.SetMessageCallback(e =>
-                {
-                    var ptr = e.Message.Answers.OfType<PTRRecord>().FirstOrDefault(r => r.Name == printer.QualifiedServiceName);
-                    if (ptr != null)
-                    {
-                        instance = ptr.DomainName.ToString();
-                        received.Set();
-                    }
-                });
-
-                discovery.Start();
                 responder.Mdns.Start();
-                try
+                var discovery = new DiscoveryManager(new MulticastDns());
+                discovery.PrinterDetected += (sender, e) => { lock (found) { found.Add(e); } };
+
+                Assert.Equal(HPDiscoveryError.Success, discovery.StartDiscovery());
+                for (int i = 0; i < 20 && found.Count == 0; i++)
                 {
-                    for (int i = 0; i < 10 && !received.IsSet; i++)
-                    {
-                        responder.Announce(printer);
-                        received.Wait(1000);
-                    }
+                    Thread.Sleep(250);
                 }
-                finally
-                {
-                    discovery.Stop();
-                }
+
+                responder.Announce(printer);
+                Thread.Sleep(500);
+                Assert.Equal(HPDiscoveryError.Success, discovery.StopDiscovery());
             }
 
-            Assert.Equal(printer.FullyQualifiedName.ToString(), instance);
+            PrinterEventArgs detected = Assert.Single(found);
+            Assert.Equal("127.0.0.1", detected.Address);
+            Assert.Equal(printer.HostName.ToString(), detected.HostName);
+            Assert.Equal("DesignJet T650", detected.Model);
+            Assert.Equal(ConnectionType.IP, detected.ConnectionType);
         }
     }
 }
