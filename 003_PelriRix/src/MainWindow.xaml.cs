@@ -60,8 +60,9 @@ public partial class MainWindow : ICustomWindow
 
         DataContext = viewModel;
         StepsText.Text = string.Format(resourceManager.GetString("STR_STEP"), "1");
+        var unableText = UnableText.Text;
         UnableText.Inlines.Clear();
-        FormatUnableText(UnableText.Text, new[] { "{0}", "{1}" });
+        FormatUnableText(unableText, new[] { "{0}", "{1}" });
     }
 
     public MainWindowViewModel viewModel { get; }
@@ -75,7 +76,7 @@ public partial class MainWindow : ICustomWindow
     private void FormatUnableText(string text, string[] delimiters)
     {
         var phase = 0;
-        var arrSplit = UnableText.Text.Split(delimiters, StringSplitOptions.None);
+        var arrSplit = text.Split(delimiters, StringSplitOptions.None);
         foreach (var s in arrSplit)
             if (s == string.Empty && phase == 0)
             {
