@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Printing;
 using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Discovery;
 using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Services;
@@ -87,6 +88,71 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Application
         public bool RestartSpooler()
         {
             return PowershellHelper.RunPowerShell("Restart-Service -Name Spooler -Force", false) == "Success";
+        }
+
+        /// <summary>
+        /// Deletes a queue.
+        /// </summary>
+        /// <param name="queueName">the queue's name.</param>
+        /// <returns>true if it was deleted.</returns>
+        public bool DeleteQueuePrinter(string queueName)
+        {
+            return PowershellHelper.RunPowerShell("Remove-Printer -Name " + Quote(queueName), false) == "Success";
+        }
+
+        /// <summary>
+        /// Tells whether a printer driver is installed.
+        /// </summary>
+        /// <param name="driverName">the driver's name.</param>
+        /// <returns>true if it is installed.</returns>
+        public bool ExistDriver(string driverName)
+        {
+            return PowershellHelper.RunPowerShell("Get-PrinterDriver -Name " + Quote(driverName), false) == "Success";
+        }
+
+        /// <summary>
+        /// Tells whether a queue of the local print server uses a printer driver.
+        /// </summary>
+        /// <param name="driverName">the driver's name.</param>
+        /// <returns>true if a queue uses it.</returns>
+        public bool IsDriverInUse(string driverName)
+        {
+            using (var server = new LocalPrintServer())
+            {
+                return server.GetPrintQueues().Any(queue => string.Equals(queue.QueueDriver.Name, driverName, StringComparison.OrdinalIgnoreCase));
+            }
+        }
+
+        /// <summary>
+        /// Removes a printer driver.
+        /// </summary>
+        /// <param name="driverName">the driver's name.</param>
+        /// <returns>true if it was removed.</returns>
+        public bool DeletePrinterDriver(string driverName)
+        {
+            return PowershellHelper.RunPowerShell("Remove-PrinterDriver -Name " + Quote(driverName), false) == "Success";
+        }
+
+        /// <summary>
+        /// Restarts the print spooler, so that it frees the driver's files, and then removes the driver.
+        /// </summary>
+        /// <param name="driverName">the driver's name.</param>
+        /// <returns>true if it was removed.</returns>
+        public bool DeletePrinterDriverStoppingSpooler(string driverName)
+        {
+            return PowershellHelper.RunPowerShell("Stop-Service -Name Spooler -Force; Start-Service -Name Spooler; Remove-PrinterDriver -Name " + Quote(driverName), false) == "Success";
+        }
+
+        /// <summary>
+        /// Updates a printer driver from a driver package: the package is added to the driver store and the driver installed from it.
+        /// </summary>
+        /// <param name="driverName">the driver's name.</param>
+        /// <param name="infPath">the path of the package's INF file.</param>
+        /// <returns>true if the driver was updated.</returns>
+        public bool UpdateDriver(string driverName, string infPath)
+        {
+            return PowershellHelper.RunPowerShell(Constants.PnpUtilsAddDriverSys32 + " " + Quote(infPath) + " " + Constants.PnpInstallCommand, true) == "Success"
+                && PowershellHelper.RunPowerShell("Add-PrinterDriver -Name " + Quote(driverName), false) == "Success";
         }
 
         private static string Quote(string value)

@@ -45,13 +45,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Utilities
         {
             address = string.Empty;
             string value = (input ?? string.Empty).Trim();
-            switch (Uri.CheckHostName(value))
+            switch (HPDesignjetUtilityValidator.ValidateAddress(value))
             {
-                case UriHostNameType.IPv4:
-                case UriHostNameType.Dns:
+                case HPAddressTypeValidator.IPV4:
+                case HPAddressTypeValidator.HostName:
                     address = value;
                     return true;
-                case UriHostNameType.IPv6:
+                case HPAddressTypeValidator.IPV6:
                     address = "[" + value.Trim('[', ']') + "]";
                     return true;
                 default:

@@ -1,6 +1,7 @@
 // Stands in for the Windows print system's System.Printing: only the members the installer calls.
 // The queues are the stand-in print system's, kept by stubs/windows/powershell.exe in
-// $LFP_PRINT_SYSTEM/queues/<queue name>/ (a file "port" with the port name, "location" optional).
+// $LFP_PRINT_SYSTEM/queues/<queue name>/ (files "port" with the port name, "driver" with the driver
+// name, "location" optional).
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +44,14 @@ namespace System.Printing
         }
     }
 
+    public sealed class PrintDriver : PrintSystemObject
+    {
+        internal PrintDriver(string name)
+        {
+            Name = name;
+        }
+    }
+
     public class PrintQueue : PrintSystemObject
     {
         internal PrintQueue(string folder)
@@ -50,11 +59,14 @@ namespace System.Printing
             Name = Path.GetFileName(folder);
             QueuePort = new PrintPort(Read(folder, "port"));
             Location = Read(folder, "location");
+            QueueDriver = new PrintDriver(Read(folder, "driver"));
         }
 
         public virtual string Location { get; }
 
         public virtual PrintPort QueuePort { get; }
+
+        public virtual PrintDriver QueueDriver { get; }
 
         private static string Read(string folder, string file)
         {
