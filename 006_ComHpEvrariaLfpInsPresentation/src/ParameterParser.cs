@@ -58,7 +58,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
 
                         HPDIntegratedInstallerLogger.Logger.Debug("ParseParameters() ---> Parameter[" + idx.ToString() + "] = " + parameter);
 
-                        if (HPDesignjetUtilityValidator.ValidateAddress(parameter) != HPAddressTypeValidator.None)
+                        if (HPDesignjetUtilityValidator.ValidateAddress(parameter) != HPAddressTypeValidator.Undefined)
                         {
                             // Parameter contains the printer address
                             parserResults.PrinterAddress = parameter;

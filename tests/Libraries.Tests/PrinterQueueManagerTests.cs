@@ -12,6 +12,7 @@ namespace Libraries.Tests
         [Fact]
         public void RemovesAQueueAndThenTheDriverItNoLongerUses()
         {
+            RegistrySandbox.Use();
             string printSystem = Path.Combine(Path.GetTempPath(), "lfp-print-" + Guid.NewGuid().ToString("N"));
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "LfpInstaller.sln")))

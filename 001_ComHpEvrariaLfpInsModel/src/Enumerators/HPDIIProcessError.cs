@@ -29,6 +29,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Model.Enumerators
 
         UninstallingError,
 
-        DowngradeError
+        DowngradeError,
+
+        CancelledByUser
     }
 }

@@ -29,13 +29,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Converters
                 // resolved to an IP; other pairings return the input unchanged.
                 if
                 (
-                    (hPType == HPAddressTypeValidator.TypeIp || hPType == HPAddressTypeValidator.TypeIpv6)
+                    (hPType == HPAddressTypeValidator.IPV4 || hPType == HPAddressTypeValidator.IPV6)
                     && parameter.ToString() == "HostName"
                 )
                 {
                     result = HPDesignjetUtilityValidator.GetHostNameFromIP(value.ToString());
                 }
-                else if (hPType == HPAddressTypeValidator.TypeHostname && parameter.ToString() == "IP")
+                else if (hPType == HPAddressTypeValidator.HostName && parameter.ToString() == "IP")
                 {
                     result = HPDesignjetUtilityValidator.GetIPFromHost(value.ToString());
                 }

@@ -42,7 +42,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         }
 
         /// <summary>
-        /// Status goes InProgress, then Completed or ComponentError, and the event fires both
+        /// Status goes InProgress, then ReadyCompleted or FailedCompleted, and the event fires both
         /// before and after the work; a cancelled component only reports Cancelled and returns
         /// Error.
         /// </summary>
@@ -65,7 +65,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                 resultProcess = this.StartAppInstallation();
 
-                this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessCompleted : HPDIICheckProcessStatus.ProcessComponentError;
+                this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
                 // Waiting 2 seconds to see the icon of the component
                 this.WaitForSpecifiedTime(RetryTimeAppInstallingStatus);
@@ -95,7 +95,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                 resultProcess = this.StartAppUninstallation();
 
-                this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessCompleted : HPDIICheckProcessStatus.ProcessComponentError;
+                this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
                 // Waiting 2 seconds to see the icon of the component
                 this.WaitForSpecifiedTime(RetryTimeAppInstallingStatus);
@@ -123,7 +123,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
             resultProcess = this.StartAppUpgrade();
 
-            this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessCompleted : HPDIICheckProcessStatus.ProcessComponentError;
+            this.ProcessStatus = resultProcess == HPDIIProcessError.Success ? HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
             this.LaunchInstallationProcessEvent();
 

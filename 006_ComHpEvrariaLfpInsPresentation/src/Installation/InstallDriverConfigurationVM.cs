@@ -40,12 +40,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     }
 
     /// <summary>
-    /// A cancelled step does no work and returns Fail, but it still raises one event so the screen
+    /// A cancelled step does no work and returns Error, but it still raises one event so the screen
     /// shows it as cancelled.
     /// </summary>
     public override HPDIIProcessError RunInstall(bool isUsbPrinter)
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       if (IsCancelled)
       {
@@ -61,14 +61,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         // An operating-system downgrade error gets its own status so the screen can tell it apart
         // from an ordinary failure.
-        if (result == HPDIIProcessError.OperationSystemDowngradeError)
+        if (result == HPDIIProcessError.DowngradeError)
         {
           ProcessStatus = HPDIICheckProcessStatus.ProcessFailedDowngrade;
         }
         else
         {
           ProcessStatus = result == HPDIIProcessError.Success ? 
-            HPDIICheckProcessStatus.ProcessIsCompleted : HPDIICheckProcessStatus.ProcessCompletedWithError;
+            HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
         }
 
         WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
@@ -85,7 +85,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// </summary>
     public override HPDIIProcessError RunUninstall()
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       if (IsCancelled)
       {
@@ -99,7 +99,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         result = StartDriversUninstallation();
         ProcessStatus = result == HPDIIProcessError.Success ? 
-          HPDIICheckProcessStatus.ProcessIsCompleted : HPDIICheckProcessStatus.ProcessCompletedWithError;
+          HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
         WaitForSpecifiedTime(RetrayTimeDriverUninstallingStatus);
       }
@@ -115,7 +115,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// </summary>
     public override HPDIIProcessError RunUpgrade()
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       ProcessStatus = HPDIICheckProcessStatus.ProcessInProgress;
       LaunchInstallationProcessEvent();
@@ -123,7 +123,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
       result = StartDriversUpgrade();
       ProcessStatus = result == HPDIIProcessError.Success ? 
-        HPDIICheckProcessStatus.ProcessIsCompleted : HPDIICheckProcessStatus.ProcessCompletedWithError;
+        HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
       LaunchInstallationProcessEvent();
       WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
@@ -137,9 +137,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// </summary>
     private static void UnRegisterQueueUnInstalled(string queueName)
     {
-      string keypath = $"SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\{AppSettings.ConfigManager.ConfigData.Product}\\Queues Installed";
+      string keypath = $"SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\{Com.Hp.Evraria.Lfp.Ins.Model.AppSettings.ConfigManager.ConfigData.Product}\\Queues Installed";
 
-      if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(queueName, keypath, HPDesignjetTypeOfRegistryBase.HKLMRegistry))
+      if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(queueName, keypath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
       {
         HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {queueName} deleted in key Path: {keypath} --> Sucessfully");
       }
@@ -152,11 +152,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// <summary>
     /// Runs in two stages. First InstallPSAPackage, then the elevated helper, which only runs if
     /// the first stage succeeded. Any exception, a missing file or an empty FilePath all map to
-    /// LowLevelError.
+    /// InstallingError.
     /// </summary>
     private HPDIIProcessError StartDriversInstallation(bool isUsbPrinter)
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversInstallation() ---> Start install drivers process.");
       var queueManager = new PrinterQueueManager();
@@ -201,7 +201,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                   process.Start();
                   HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverInstallationConfiguration:StartDriversInstallation() ---> Run HPPSAElevatedProcess command : {processStartInfo.Arguments}");
                   // Blocks the calling thread until the elevated helper exits. A nonzero exit code
-                  // turns the overall result into LowLevelError.
+                  // turns the overall result into InstallingError.
                   process.WaitForExit();
                   if (process.ExitCode != 0)
                   {
@@ -210,7 +210,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                   HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverInstallationConfiguration:StartDriversInstallation() ---> HPPSAElevatedProcess exit code : {process.ExitCode.ToString()}");
                 }
 
-                result = executedOk ? HPDIIProcessError.Success : HPDIIProcessError.LowLevelError;
+                result = executedOk ? HPDIIProcessError.Success : HPDIIProcessError.InstallingError;
                       
               }
             }
@@ -218,12 +218,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             {
               HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversInstallation() ---> The file to install the driver is not found.");
 
-              result = HPDIIProcessError.LowLevelError;
+              result = HPDIIProcessError.InstallingError;
             }
           }
           catch (Exception exc)
           {
-            result = HPDIIProcessError.LowLevelError;
+            result = HPDIIProcessError.InstallingError;
 
             HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversInstallation() ---> Error installing drivers.");
             HPDIntegratedInstallerLogger.Logger.Error(exc.Message);
@@ -231,7 +231,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         }
         else
         {
-          result = HPDIIProcessError.LowLevelError;
+          result = HPDIIProcessError.InstallingError;
 
           HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversInstallation() ---> The path is null or empty.");
         }
@@ -244,11 +244,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// Walks every print queue in HKLM. A queue is handled only when its "Printer Driver" value
     /// maps, through GetInfoRequired, to this component's Id, compared case-insensitively. The
     /// result reflects the last matching queue that set it. If nothing matches, the result stays
-    /// Fail.
+    /// Error.
     /// </summary>
     private HPDIIProcessError StartDriversUninstallation()
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUninstallation() ---> Start uninstall drivers process.");
       var queueManager = new PrinterQueueManager();
@@ -258,13 +258,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       {
         if (!string.IsNullOrEmpty(keyPath))
         {
-          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry);
+          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
           foreach (var subKey in keyOfPrinters.GetSubKeyNames())
           {
             string printerPath = keyPath + "\\" + subKey;
             string separator = subKey;
-            string driverInUse = HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry, RegistryView.Registry32).ToString() : string.Empty;
+            string driverInUse = HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryView.Registry32).ToString() : string.Empty;
             string driverInUseDevice = InstallationManager.GetInfoRequired(driverInUse, HPDIIMaintenanceComponentsToInstall.Drivers);
 
             if (!string.IsNullOrEmpty(separator) && !string.IsNullOrEmpty(driverInUse) && !string.IsNullOrEmpty(driverInUseDevice))
@@ -310,7 +310,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     }
                     else
                     {
-                      result = HPDIIProcessError.Fail;
+                      result = HPDIIProcessError.Error;
                       HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUninstallation()  --->ERROR  Deleting driver");
                     }
                   }
@@ -325,7 +325,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
           // If queues still exist but no printer drivers are reported as installed, every
           // remaining queue key is deleted from the spooler's registry, including keys the loop
           // above did not touch.
-          if (HPDesignjetModifyRegistry.CountRegistrySonKeys(keyPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry) > 0 && CurrentInstallationManager.GetPrintersDriversInstalled().Count == 0)
+          if (HPDesignjetModifyRegistry.CountRegistrySonKeys(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) > 0 && CurrentInstallationManager.GetPrintersDriversInstalled().Count == 0)
           {
             if (keyOfPrinters != null)
             {
@@ -337,7 +337,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
               {
                 HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {p} will be deleted because it is not supported by this version of installer.");
                 if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(p,
-                     keyPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry))
+                     keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                 {
                   HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {p} deleted in key Path: {keyPath} --> Sucessfully");
                 }
@@ -356,21 +356,21 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         }
         else
         {
-          result = HPDIIProcessError.Fail;
+          result = HPDIIProcessError.Error;
 
           HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUninstallation() ---> The key path is null or empty.");
         }
       }
       catch (System.InvalidOperationException invEx)
       {
-        result = HPDIIProcessError.Fail;
+        result = HPDIIProcessError.Error;
 
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUninstallation() ---> Error in the software uninstallation process.");
         HPDIntegratedInstallerLogger.Logger.Error(invEx.Message);
       }
       catch (Exception exc)
       {
-        result = HPDIIProcessError.Fail;
+        result = HPDIIProcessError.Error;
 
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUninstallation() ---> Error in the software uninstallation process.");
         HPDIntegratedInstallerLogger.Logger.Error(exc.Message);
@@ -386,7 +386,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
     /// </summary>
     private HPDIIProcessError StartDriversUpgrade()
     {
-      HPDIIProcessError result = HPDIIProcessError.Fail;
+      HPDIIProcessError result = HPDIIProcessError.Error;
 
       HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUpgrade() ---> Start uninstall drivers process.");
       var queueManager = new PrinterQueueManager();
@@ -396,7 +396,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       {
         if (!string.IsNullOrEmpty(keyPath))
         {
-          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry);
+          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
           var driversUpgraded = new List<string>();
           foreach (var subKey in keyOfPrinters.GetSubKeyNames())
@@ -407,7 +407,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             string driverPackage = Path.Combine(parentFolder.FullName, FilePath);
 
             string printerPath = keyPath + "\\" + subKey;
-            string driverInUse = HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKLMRegistry, RegistryView.Registry32).ToString() : string.Empty;
+            string driverInUse = HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryView.Registry32).ToString() : string.Empty;
             string driverInUseDevice = InstallationManager.GetInfoRequired(driverInUse, HPDIIMaintenanceComponentsToInstall.Drivers);
 
             if (!string.IsNullOrEmpty(FilePath) && !string.IsNullOrEmpty(driverInUse) &&!string.IsNullOrEmpty(driverInUseDevice) && !string.IsNullOrEmpty(driverPackage))
@@ -426,13 +426,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                   }
                   else
                   {
-                    result = HPDIIProcessError.Fail;
+                    result = HPDIIProcessError.Error;
                     HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade()  --->ERROR  Upgrading driver");
                   }
                 }
                 else
                 {
-                  result = HPDIIProcessError.Fail;
+                  result = HPDIIProcessError.Error;
                   HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade() ---> The Driver file is not found.");
                 }
               }
@@ -445,21 +445,21 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         }
         else
         {
-          result = HPDIIProcessError.Fail;
+          result = HPDIIProcessError.Error;
 
           HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade() ---> The key path is null or empty.");
         }
       }
       catch (System.InvalidOperationException invEx)
       {
-        result = HPDIIProcessError.Fail;
+        result = HPDIIProcessError.Error;
 
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade() ---> Error in the software upgrade process.");
         HPDIntegratedInstallerLogger.Logger.Error(invEx.Message);
       }
       catch (Exception exc)
       {
-        result = HPDIIProcessError.Fail;
+        result = HPDIIProcessError.Error;
 
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade() ---> Error in the software upgrade process.");
         HPDIntegratedInstallerLogger.Logger.Error(exc.Message);

@@ -47,15 +47,15 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// <returns>HPDIIProcessError it is true if all process is OK.</returns>
         public HPDIIProcessError StartInstallation(ICollection<InstallConfigurationBase> componentsToInstall, Enumerators.HPDesignjetTypeOfInstallation typeOfInstallation, bool isUsbPrinter)
         {
-            HPDIIProcessError processError = HPDIIProcessError.Completed;
-            HPDIIProcessError installationState = HPDIIProcessError.Completed;
+            HPDIIProcessError processError = HPDIIProcessError.Success;
+            HPDIIProcessError installationState = HPDIIProcessError.Success;
             bool firstIteration = true;
 
             HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartInstallation() ---> Start components to install process.");
             bool isPrinterDriverInstalled = false;
             if (componentsToInstall == null)
             {
-                processError = HPDIIProcessError.WrongParameter;
+                processError = HPDIIProcessError.ErrorInParameters;
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartInstallation() ---> Error in parameters.");
             }
             else
@@ -105,7 +105,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             // installationState carries over between iterations, so a skipped app
                             // or ICC profile is judged by the state left by the previous
                             // component.
-                            if (elementToInstall.IsDriver && installationState == HPDIIProcessError.Completed)
+                            if (elementToInstall.IsDriver && installationState == HPDIIProcessError.Success)
                             {
                                 isPrinterDriverInstalled = true;
                             }
@@ -120,7 +120,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                 }
                                 else
                                 {
-                                    if (installationState != HPDIIProcessError.Completed)
+                                    if (installationState != HPDIIProcessError.Success)
                                     {
                                         HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartInstallation() ---> The installation of component has failed.");
                                     }
@@ -128,7 +128,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             }
 
                             // firstIteration is cleared here, but in this path nothing reads it.
-                            if (installationState == HPDIIProcessError.Completed && !elementToInstall.IsCanceledByInstallation)
+                            if (installationState == HPDIIProcessError.Success && !elementToInstall.IsCanceledByInstallation)
                             {
                                 if (firstIteration)
                                 {
@@ -163,7 +163,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             // given.
                             installationState = elementToInstall.RunInstall(isUsbPrinter);
 
-                            if (installationState == HPDIIProcessError.Completed)
+                            if (installationState == HPDIIProcessError.Success)
                             {
                                 if (elementToInstall.IsDriver)
                                 {
@@ -297,14 +297,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             Justification = "It is used in maintenance viewmodel.")]
         public HPDIIProcessError StartUninstallation(ICollection<InstallConfigurationBase> componentsToUninstall)
         {
-            HPDIIProcessError processError = HPDIIProcessError.Completed;
+            HPDIIProcessError processError = HPDIIProcessError.Success;
             bool cancelledByUserInUninstall = false;
 
             HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartUninstallation() ---> Start components to uninstall process.");
 
             if (componentsToUninstall == null)
             {
-                processError = HPDIIProcessError.WrongParameter;
+                processError = HPDIIProcessError.ErrorInParameters;
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartUninstallation() ---> Error in parameters.");
             }
             else
@@ -329,15 +329,15 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     // runs after every component has uninstalled and cleaned up its own entries.
                     DeleteInstallerRegisterkeys();
 
-                    if (processError == HPDIIProcessError.Completed && !cancelledByUserInUninstall)
+                    if (processError == HPDIIProcessError.Success && !cancelledByUserInUninstall)
                     {
                         HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartUninstallation() ---> Uninstalling process has finished successfully.");
-                        processError = HPDIIProcessError.Completed;
+                        processError = HPDIIProcessError.Success;
                     }
                     else
                     {
                         HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartUninstallation() ---> Uninstalling process has failed.");
-                        processError = HPDIIProcessError.UnistallerAppsFail;
+                        processError = HPDIIProcessError.UninstallingError;
                     }
                 }
                 catch (Exception ex)
@@ -359,26 +359,26 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             Justification = "It is used in maintenance viewmodel.")]
         public HPDIIProcessError StartUpgrade(ICollection<InstallConfigurationBase> componentsToUpgrade)
         {
-            HPDIIProcessError processError = HPDIIProcessError.Completed;
+            HPDIIProcessError processError = HPDIIProcessError.Success;
             bool firstIteration = true;
 
             HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartUpgrade() ---> Start components to upgrade process.");
 
             if (componentsToUpgrade == null)
             {
-                processError = HPDIIProcessError.WrongParameter;
+                processError = HPDIIProcessError.ErrorInParameters;
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartUpgrade() ---> Error in parameters.");
             }
             else
             {
                 // The product key and installer values are written once, on the first successful
                 // upgrade; components whose upgrade fails do not trigger it. The method returns
-                // Completed even when some upgrades fail.
+                // Success even when some upgrades fail.
                 foreach (var elementToUpgrade in componentsToUpgrade)
                 {
                     elementToUpgrade.InstallationProcessStatusChanged += this.OnInstallationProcessStatus;
 
-                    if (elementToUpgrade.RunUpgrade() == HPDIIProcessError.Completed)
+                    if (elementToUpgrade.RunUpgrade() == HPDIIProcessError.Success)
                     {
                         if (firstIteration)
                         {
@@ -406,7 +406,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
             string keySearch = @"SYSTEM\CurrentControlSet\Control\Print\Printers";
             
-            RegistryKey printKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.LocalMachine);
+            RegistryKey printKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
             if (printKey != null)
             {
@@ -418,7 +418,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 foreach (var printerKeyName in printerKeysName)
                 {
                     string regKeyFullPath = keySearch + "\\" + printerKeyName;
-                    string regValueDriver = (HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", regKeyFullPath, HPDesignjetTypeOfRegistryBase.LocalMachine)) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", regKeyFullPath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryView.Registry32).ToString() : string.Empty;
+                    string regValueDriver = (HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", regKeyFullPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine)) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", regKeyFullPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryView.Registry32).ToString() : string.Empty;
                     // This is stored in a field, so after the loop it holds the result for the
                     // last queue looked at.
                     queueDriverType = GetInfoRequired(regValueDriver, HPDIIMaintenanceComponentsToInstall.Drivers);
@@ -496,7 +496,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         regVersionKeyPath = (queueArchitectureType.Equals("PDF", StringComparison.OrdinalIgnoreCase) || queueArchitectureType.Equals("PCL3V4", StringComparison.OrdinalIgnoreCase)) ? "SYSTEM\\CurrentControlSet\\Control\\Print\\Environments\\" + archName + "\\Drivers\\Version-4\\" + driverInQueue : "SYSTEM\\CurrentControlSet\\Control\\Print\\Environments\\" + archName + "\\Drivers\\Version-3\\" + driverInQueue;
                     }
 
-                    string regDriverVersion = (HPDesignjetModifyRegistry.ExistRegisterEntry("DriverVersion", regVersionKeyPath, HPDesignjetTypeOfRegistryBase.LocalMachine, registryView)) ? HPDesignjetModifyRegistry.ReadRegisterEntry("DriverVersion", regVersionKeyPath, HPDesignjetTypeOfRegistryBase.LocalMachine, registryView).ToString() : string.Empty;
+                    string regDriverVersion = (HPDesignjetModifyRegistry.ExistRegisterEntry("DriverVersion", regVersionKeyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, registryView)) ? HPDesignjetModifyRegistry.ReadRegisterEntry("DriverVersion", regVersionKeyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, registryView).ToString() : string.Empty;
                     string versionFromFile = GetVersionFromConfigFile(ElementType.Driver, driverInQueue);
 
                     // A component is counted when the version in the configuration is newer than
@@ -522,7 +522,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     // configuration gives for it, not the OS architecture, so a 32-bit app on
                     // 64-bit Windows is found in the 32-bit view.
                     RegistryView appArchitecture = string.Equals(appToRunInstall.OSType, "x64", StringComparison.OrdinalIgnoreCase) ? RegistryView.Registry64 : RegistryView.Registry32;
-                    HPDesignjetTypeOfRegistryBase regAppBase = HPDesignjetTypeOfRegistryBase.LocalMachine;
+                    HPDesignjetTypeOfRegistryBase regAppBase = HPDesignjetTypeOfRegistryBase.HKeyLocalMachine;
                     string regAppVersionKeyPath = HPDesignjetModifyRegistry.SearchRegistryEntryInAllSubkeys(@"DisplayName", appToRunInstall.RegistryEntry, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", appArchitecture, out regAppBase);
                     string regAppVersionValue = HPDesignjetVersion.GetVersionFromRegistry("DisplayVersion", regAppVersionKeyPath, regAppBase, appArchitecture);
                     string versionFromFile = GetVersionFromConfigFile(ElementType.App, appId);
@@ -539,7 +539,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         private const string HPCLICKAPPDATAFOLDER = "hpclick";
         private const string PREVIEWINFOFILE = "previewinfo.json";
-        private static string OsName 
+        internal static string OsName
         {
             get {
                 string result = "Win7";
@@ -718,9 +718,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
             // ICC profiles are checked by the presence of their key rather than by a count of
             // subkeys.
-            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(regKeyAppsInstalledPath, HPDesignjetTypeOfRegistryBase.LocalMachine) == 0 && HPDesignjetModifyRegistry.CountRegistrySonKeys(regKeyQueuesInstalledPath, HPDesignjetTypeOfRegistryBase.LocalMachine) == 0 && !HPDesignjetModifyRegistry.ExistKeyRegister(regKeyIccProfilesInstalledPath, RegistryView.Registry32, HPDesignjetTypeOfRegistryBase.LocalMachine))
+            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(regKeyAppsInstalledPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) == 0 && HPDesignjetModifyRegistry.CountRegistrySonKeys(regKeyQueuesInstalledPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) == 0 && !HPDesignjetModifyRegistry.ExistKeyRegister(regKeyIccProfilesInstalledPath, RegistryView.Registry32, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
             {
-                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(ConfigManager.ConfigData.Product, "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products", HPDesignjetTypeOfRegistryBase.LocalMachine))
+                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(ConfigManager.ConfigData.Product, "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                 {
                     HPDIntegratedInstallerLogger.Logger.Info("WizardMaintenanceInstallationVM:DeleteInstallerRegisterkeys() ---> Key: " + ConfigManager.ConfigData.Product + " deleted in key Path: SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products --> Sucessfully");
                 }
@@ -734,9 +734,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Info("WizardMaintenanceInstallationVM:DeleteInstallerRegisterkeys()  ---> Key register " + ConfigManager.ConfigData.Product + " in key Path: SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products has not been erased because exist subkeys for Queues, Apps or Icc Profiles.");
             }
 
-            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO\IXVEVO Large Format Installer\Products", HPDesignjetTypeOfRegistryBase.LocalMachine) == 0 && HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO\IXVEVO Large Format Installer", HPDesignjetTypeOfRegistryBase.LocalMachine) == 1)
+            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO\IXVEVO Large Format Installer\Products", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) == 0 && HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO\IXVEVO Large Format Installer", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) == 1)
             {
-                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister("IXVEVO Large Format Installer", @"SOFTWARE\IXVEVO", HPDesignjetTypeOfRegistryBase.LocalMachine))
+                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister("IXVEVO Large Format Installer", @"SOFTWARE\IXVEVO", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                 {
                     HPDIntegratedInstallerLogger.Logger.Info("WizardMaintenanceInstallationVM:DeleteInstallerRegisterkeys() ---> Key: IXVEVO Large Format Installer deleted in key Path: SOFTWARE\\IXVEVO --> Sucessfully");
                 }
@@ -750,9 +750,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Info("WizardMaintenanceInstallationVM:DeleteInstallerRegisterkeys()  ---> Key register IXVEVO Large Format Installer in key Path: SOFTWARE\\IXVEVO has not been erased because some installer product installed exist.");
             }
 
-            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO", HPDesignjetTypeOfRegistryBase.LocalMachine) == 0)
+            if (HPDesignjetModifyRegistry.CountRegistrySonKeys(@"SOFTWARE\IXVEVO", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) == 0)
             {
-                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister("IXVEVO", "SOFTWARE", HPDesignjetTypeOfRegistryBase.LocalMachine))
+                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister("IXVEVO", "SOFTWARE", HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                 {
                     HPDIntegratedInstallerLogger.Logger.Info("WizardMaintenanceInstallationVM:DeleteInstallerRegisterkeys() ---> Key: IXVEVO deleted in key Path: SOFTWARE --> Sucessfully");
                 }
@@ -782,7 +782,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             {
                 if (component.IsDriver)
                 {
-                    registered = HPDesignjetModifyRegistry.CreateKeyRegister(component.QueueName, regQueuesInstalledPath, HPDesignjetTypeOfRegistryBase.LocalMachine);
+                    registered = HPDesignjetModifyRegistry.CreateKeyRegister(component.QueueName, regQueuesInstalledPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
                     if (registered)
                     {
@@ -791,7 +791,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         // If the creation of Drivers register key is OK, then should be create next keys elements in Queue register key
                         string regQueuePath = regQueuesInstalledPath + "\\" + component.QueueName;
 
-                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Name", component.QueueName, regQueuePath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown);
+                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Name", component.QueueName, regQueuePath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown);
 
                         if (registered)
                         {
@@ -802,7 +802,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterDriversInstalled() ---> ERROR Creating entry Installed Queue Name in " + regQueuePath);
                         }
 
-                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Address", component.Address, regQueuePath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown);
+                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Address", component.Address, regQueuePath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown);
 
                         if (registered)
                         {
@@ -813,7 +813,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterDriversInstalled() ---> ERROR Creating entry Installed Queue Address in " + regQueuePath);
                         }
 
-                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Driver", component.DriverName, regQueuePath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown);
+                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Driver", component.DriverName, regQueuePath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown);
 
                         if (registered)
                         {
@@ -826,7 +826,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                         if (component.Model != null && !(string.Compare(component.Model, string.Empty, StringComparison.OrdinalIgnoreCase) == 0))
                         {
-                            registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed SKU Name", component.Model, regQueuePath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown);
+                            registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed SKU Name", component.Model, regQueuePath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown);
                         }
                         else
                         {
@@ -842,7 +842,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterDriversInstalled() ---> ERROR Creating entry Installed SKU Name in " + regQueuePath);
                         }
 
-                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Driver Type", component.Id.ToString(), regQueuePath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown);
+                        registered = HPDesignjetModifyRegistry.CreateRegisterEntry("Installed Queue Driver Type", component.Id.ToString(), regQueuePath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown);
 
                         if (registered)
                         {
@@ -873,7 +873,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 if (!string.IsNullOrEmpty(component.UninstallCommand))
                 {
                     var architectureView = string.Equals(component.OSType, "x64", StringComparison.OrdinalIgnoreCase) ? RegistryView.Registry64 : RegistryView.Registry32;
-                    HPDesignjetTypeOfRegistryBase registryBase = HPDesignjetTypeOfRegistryBase.LocalMachine;
+                    HPDesignjetTypeOfRegistryBase registryBase = HPDesignjetTypeOfRegistryBase.HKeyLocalMachine;
                     string uninstallCommand = ParseSpecialFolder(component.UninstallCommand, architectureView);
                     component.RegistryPath = HPDesignjetModifyRegistry.SearchRegistryEntryInAllSubkeys(@"DisplayName", component.RegistryEntry, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", architectureView, out registryBase);
                     component.RegistryBaseKey = registryBase;
@@ -897,7 +897,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 if (component.RegisterInstallation)
                 {
                     var architectureView = string.Equals(component.OSType, "x64", StringComparison.OrdinalIgnoreCase) ? RegistryView.Registry64 : RegistryView.Registry32;
-                    HPDesignjetTypeOfRegistryBase registryBase = HPDesignjetTypeOfRegistryBase.LocalMachine;
+                    HPDesignjetTypeOfRegistryBase registryBase = HPDesignjetTypeOfRegistryBase.HKeyLocalMachine;
                     string installerType = "Integrated";
                     component.RegistryPath = HPDesignjetModifyRegistry.SearchRegistryEntryInAllSubkeys(@"DisplayName", component.RegistryEntry, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", architectureView, out registryBase);
                     component.RegistryBaseKey = registryBase;
@@ -964,7 +964,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             string installerVersion = ConfigManager.ConfigData.Version;
             string installerPath = Assembly.GetEntryAssembly().Location;
 
-            if (HPDesignjetModifyRegistry.CreateKeyRegister(ConfigManager.ConfigData.Product, regProductKeyPath, HPDesignjetTypeOfRegistryBase.LocalMachine))
+            if (HPDesignjetModifyRegistry.CreateKeyRegister(ConfigManager.ConfigData.Product, regProductKeyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
             {
                 HPDIntegratedInstallerLogger.Logger.Info("WizardInstallationBase:RegisterInstaller() ---> Key " + ConfigManager.ConfigData.Product + " in key Path: SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products --> Created Sucessfully");
             }
@@ -973,7 +973,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterInstaller() ---> ERROR Creating Key " + ConfigManager.ConfigData.Product + " in key Path: SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products");
             }
 
-            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Name", installerName, regProductPath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown))
+            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Name", installerName, regProductPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown))
             {
                 HPDIntegratedInstallerLogger.Logger.Info("WizardInstallationBase:RegisterInstaller() ---> Entry Installer Name in " + regProductPath + " --> Created Sucessfully");
             }
@@ -982,7 +982,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterInstaller() ---> ERROR Creating entry Installer Name in " + regProductPath);
             }
 
-            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Version", installerVersion, regProductPath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown))
+            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Version", installerVersion, regProductPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown))
             {
                 HPDIntegratedInstallerLogger.Logger.Info("WizardInstallationBase:RegisterInstaller() ---> Entry Installer Version in " + regProductPath + " --> Created Sucessfully");
             }
@@ -991,7 +991,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Error("WizardInstallationBase:RegisterInstaller() ---> ERROR Creating entry Installer Version in " + regProductPath);
             }
 
-            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Path", installerPath, regProductPath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryValueKind.Unknown))
+            if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Path", installerPath, regProductPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryValueKind.Unknown))
             {
                 HPDIntegratedInstallerLogger.Logger.Info("WizardInstallationBase:RegisterInstaller() ---> Entry Installer Path in " + regProductPath + " --> Created Sucessfully");
             }
@@ -1044,7 +1044,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 if (!string.IsNullOrEmpty(keyPath))
                 {
                     string keySearch = "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\" + ConfigManager.ConfigData.Product + "\\" + keyPath;
-                    RegistryKey registryKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.LocalMachine);
+                    RegistryKey registryKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
                     if (registryKey != null)
                     {
@@ -1062,7 +1062,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                 string regKeyFullPath = keySearch + "\\" + key;
                                 string regKeyValue = string.Empty;
 
-                                if (HPDesignjetModifyRegistry.GetKeyRegister(regKeyFullPath, HPDesignjetTypeOfRegistryBase.LocalMachine) != null)
+                                if (HPDesignjetModifyRegistry.GetKeyRegister(regKeyFullPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) != null)
                                 {
                                     switch (keyPath)
                                     {
@@ -1073,7 +1073,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                             // ToString throws when the value is missing, and the
                                             // outer catch then stops the cleaning of any remaining
                                             // keys.
-                                            regKeyValue = HPDesignjetModifyRegistry.ReadRegisterEntry("App Registry Path", regKeyFullPath, HPDesignjetTypeOfRegistryBase.LocalMachine, RegistryView.Registry32).ToString();
+                                            regKeyValue = HPDesignjetModifyRegistry.ReadRegisterEntry("App Registry Path", regKeyFullPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryView.Registry32).ToString();
                                             break;
                                         default:
                                             HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:RegisterUpdater() ---> Unexpected key path: " + keyPath);
@@ -1081,12 +1081,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                     }
                                 }
 
-                                wasUninstalled = !string.IsNullOrEmpty(regKeyValue) && !HPDesignjetModifyRegistry.ExistKeyRegister(regKeyValue, architectureView, HPDesignjetTypeOfRegistryBase.LocalMachine);
+                                wasUninstalled = !string.IsNullOrEmpty(regKeyValue) && !HPDesignjetModifyRegistry.ExistKeyRegister(regKeyValue, architectureView, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
                             }
 
                             if (wasUninstalled)
                             {
-                                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(key, keySearch, HPDesignjetTypeOfRegistryBase.LocalMachine))
+                                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(key, keySearch, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                                 {
                                     HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:RegisterUpdater() ---> Key: " + key + " deleted in key Path: " + keySearch + " --> Sucessfully");
                                 }

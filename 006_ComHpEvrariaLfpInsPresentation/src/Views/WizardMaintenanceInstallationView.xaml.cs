@@ -1,0 +1,34 @@
+using System.Windows;
+using Com.Hp.Evraria.Lfp.Ins.Presentation.ViewModels;
+
+namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Views
+{
+    /// <summary>
+    /// The maintenance window: shows the view model's current page and the wizard's buttons.
+    /// </summary>
+    public partial class WizardMaintenanceInstallationView : Window
+    {
+        private readonly WizardInstallationBase viewModel;
+
+        public WizardMaintenanceInstallationView(WizardInstallationBase viewModel)
+        {
+            this.viewModel = viewModel;
+            InitializeComponent();
+        }
+
+        private void OnBack(object sender, RoutedEventArgs e)
+        {
+            viewModel.Back();
+        }
+
+        private void OnNext(object sender, RoutedEventArgs e)
+        {
+            viewModel.Next();
+        }
+
+        private void OnCancel(object sender, RoutedEventArgs e)
+        {
+            viewModel.Cancel();
+        }
+    }
+}
