@@ -1,0 +1,9 @@
+namespace IccSyncCommon.Models
+{
+    /// <summary>
+    /// The service configuration returned by IConfigReaderService.
+    /// </summary>
+    public class ConfigService
+    {
+    }
+}
