@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds the solution and runs every test project under Mono, inside a private network namespace
 # that holds only loopback and a veth pair of link-local addresses, so that the tests' mDNS
-# traffic and stand-in servers reach no other machine. Run as root (unshare needs it).
+# traffic and stand-in servers reach no other machine. The test projects run one after another, as
+# some share a stand-in server's address. Run as root (unshare needs it).
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 MONO_IOMAP=all
@@ -16,4 +17,4 @@ exec unshare --net --mount -- bash -c '
   ip link set mdns0 up
   ip link set mdns1 up
   ip route add 224.0.0.0/4 dev mdns0
-  exec dotnet test --no-build LfpInstaller.sln "$@"' bash "$@"
+  exec dotnet test --no-build -m:1 LfpInstaller.sln "$@"' bash "$@"

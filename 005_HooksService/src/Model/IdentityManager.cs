@@ -149,14 +149,14 @@ namespace HooksService.Model
             IntPtr tokenHandle = IntPtr.Zero;
             IntPtr primaryToken = IntPtr.Zero;
 
-            if (advapi32.OpenProcessToken(process.Handle, Advapi32.TOKEN_DUPLICATE, ref tokenHandle))
+            if (advapi32.OpenProcessToken(process.Handle, Userenv.TOKEN_DUPLICATE, ref tokenHandle))
             {
                 Advapi32.SECURITY_ATTRIBUTES securityAttributes = new Advapi32.SECURITY_ATTRIBUTES();
                 securityAttributes.nLength = Marshal.SizeOf(securityAttributes);
 
                 // get primary token for explorer
-                if (!advapi32.DuplicateTokenEx(tokenHandle, 0xF01FF, ref securityAttributes, (int) Advapi32.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
-                    (int) Advapi32.TOKEN_TYPE.TokenPrimary, ref primaryToken))
+                if (!advapi32.DuplicateTokenEx(tokenHandle, 0xF01FF, ref securityAttributes, (int) Userenv.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
+                    (int) Userenv.TOKEN_TYPE.TokenPrimary, ref primaryToken))
                 {
                     throw new Win32Exception(Marshal.GetLastWin32Error(), "DuplicateTokenEx failed");
                 }

@@ -1,6 +1,6 @@
 namespace HooksService.Model
 {
-    using HooksService.Model.Interfaces;
+    using Interfaces;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -7,6 +7,7 @@ namespace HooksService.Model
     using Native.Interfaces;
     using Wrappers.Interfaces;
     using static Native.Advapi32;
+    using static Native.Userenv;
 
     /// <summary>
     /// Dependency to create a new process as a user

@@ -28,6 +28,7 @@ namespace HooksService.Native
         public const int STARTF_USESHOWWINDOW = 0x00000001;
         public const int STARTF_FORCEONFEEDBACK = 0x00000040;
         public const int CREATE_UNICODE_ENVIRONMENT = 0x00000400;
+        public const string WINSTA0_DEFAULT = "winsta0\\default";
 
         public const int TOKEN_IMPERSONATE = 0x00000004;
         public const int TOKEN_QUERY_SOURCE = 0x00000010;

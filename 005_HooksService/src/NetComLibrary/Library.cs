@@ -2,6 +2,12 @@ using System.Runtime.InteropServices;
 
 namespace NetComLibrary
 {
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate string EndpointDelegate(string param);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void LogCallbackDelegate(string message);
+
     public class Library
     {
         private const string DllName = "hpincl.dll";

@@ -1,6 +1,6 @@
 namespace HooksService.Model.Interfaces
 {
-    using HooksService.Model.Wrappers.Interfaces;
+    using Wrappers.Interfaces;
 
     public interface IIdentityManager
     {

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace HooksService.Tests
+{
+    /// <summary>
+    /// Jobs H2-H7: each endpoint called by name through the running service's endpoint server
+    /// (ServiceController on NetComLibraryWrapper and the hpincl stand-in). There is no Windows user
+    /// session here, so H3-H6 answer what the code answers without one.
+    /// </summary>
+    [Collection("HooksService")]
+    public class EndpointTests : IClassFixture<StandIns>
+    {
+        private readonly StandIns standIns;
+
+        public EndpointTests(StandIns standIns)
+        {
+            this.standIns = standIns;
+        }
+
+        [Fact]
+        public void CheckSvcVersionAnswersTheServiceVersion()
+        {
+            Assert.Equal("OK\t1.0.2.0", ServiceRun.Call("CheckSvcVersion", ""));
+        }
+
+        [Fact]
+        public void CheckClickVersionLooksForTheUsersSessionAndAnswersNotInstalled()
+        {
+            Assert.Equal("OK\t0.0.0.0", ServiceRun.Call("CheckClickVersion", "carol"));
+            Assert.Contains("IdentityManager: Trying to get user identity: carol", standIns.Service.Log);
+        }
+
+        [Fact]
+        public void InstallLatestClickComparesWithTheSoftwareListAndRunsTheDownloader()
+        {
+            Assert.Equal("OK\tError: no parameter", ServiceRun.Call("InstallLatestClick", ""));
+
+            Process softwareList = standIns.StartSoftwareList();
+            try
+            {
+                Assert.Equal("OK\tok", ServiceRun.Call("InstallLatestClick", "dave||||"));
+            }
+            finally
+            {
+                StandIns.Stop(softwareList);
+            }
+            string log = standIns.Service.Log;
+            Assert.Contains("Running downloader as user at location", log);
+            Assert.Contains("Could not get identity for user: dave", log);
+        }
+
+        [Fact]
+        public void LaunchClickWithParamSplitsTheUserOffAndLaunchesAsThatUser()
+        {
+            Assert.Equal("OK\tok", ServiceRun.Call("LaunchClickWithParam", "erin||||-page 2"));
+            Assert.Contains("Unfold:erin, -page 2", standIns.Service.Log);
+            Assert.Contains("Could not get identity for user: erin", standIns.Service.Log);
+
+            Assert.Equal("OK\tok", ServiceRun.Call("LaunchClickWithParam", "-legacy"));
+            Assert.Contains("Unfold legacy mode:-legacy", standIns.Service.Log);
+        }
+
+        [Fact]
+        public void PreviewStatusNeedsTheUsersSession()
+        {
+            Assert.StartsWith("OK\tError:", ServiceRun.Call("GetPreviewStatus", "frank"));
+            Assert.StartsWith("OK\tError:", ServiceRun.Call("SetPreviewStatus", "frank||||true"));
+            Assert.Contains("SetPreviewStatus called with params: frank||||true", standIns.Service.Log);
+            Assert.Contains("IdentityManager: Trying to get user identity: frank", standIns.Service.Log);
+        }
+
+        [Fact]
+        public void IccSyncStartsASyncPassAgainstThePrinter()
+        {
+            Assert.Equal("OK\tok", ServiceRun.Call("IccSync", "queue||||" + StandIns.PrinterUrl + "||||Dune"));
+
+            string synced = Path.Combine(standIns.ColorFolder, "queue_Glossy.icc");
+            Assert.True(ServiceRun.WaitFor(() => File.ReadAllText(synced) == "glossy profile", TimeSpan.FromSeconds(120)));
+        }
+    }
+}
