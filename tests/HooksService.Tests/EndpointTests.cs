@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using HooksService.Model;
+using HooksService.Model.Interfaces;
+using HooksService.Model.Wrappers;
+using HooksService.Model.Wrappers.Interfaces;
 using Xunit;
 
 namespace HooksService.Tests
@@ -73,12 +77,54 @@ namespace HooksService.Tests
         }
 
         [Fact]
+        public void PreviewStatusIsAnsweredAsItWasSet()
+        {
+            string appData = Path.Combine(Path.GetTempPath(), "preview-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(appData, "hpclick"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+            try
+            {
+                var environment = new EnvironmentWrapper();
+                var files = new FileManager(new FileWrapper(), new DirectoryWrapper(), new PathWrapper(), environment);
+                var checker = new PreviewStatusChecker(files, environment, new UsersSession(), new JsonHelper(), null);
+
+                Assert.Equal("ok", checker.SetPreviewStatus("frank", "true"));
+                Assert.Equal("true", checker.GetPreviewStatus("frank"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+                Directory.Delete(appData, true);
+            }
+        }
+
+        [Fact]
         public void IccSyncStartsASyncPassAgainstThePrinter()
         {
             Assert.Equal("OK\tok", ServiceRun.Call("IccSync", "queue||||" + StandIns.PrinterUrl + "||||Dune"));
 
             string synced = Path.Combine(standIns.ColorFolder, "queue_Glossy.icc");
             Assert.True(ServiceRun.WaitFor(() => File.ReadAllText(synced) == "glossy profile", TimeSpan.FromSeconds(120)));
+        }
+
+        /// <summary>
+        /// The user's Windows session, which this machine lacks: impersonating the user changes nothing.
+        /// </summary>
+        private sealed class UsersSession : IIdentityManager, IWindowsIdentity
+        {
+            public IWindowsIdentity TryGetUserIdentity(string user) => this;
+
+            public IDisposable Impersonate() => this;
+
+            public string GetSID() => null;
+
+            public string GetName() => null;
+
+            public IntPtr GetUnsafeTokenHandle() => IntPtr.Zero;
+
+            public void Dispose()
+            {
+            }
         }
     }
 }

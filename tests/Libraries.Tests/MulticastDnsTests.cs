@@ -11,34 +11,42 @@ namespace Libraries.Tests
     public class MulticastDnsTests
     {
         [Fact]
-        public void DiscoversEachIppPrinterThatAnswersOnTheNetworkOnce()
+        public void DiscoversEachIppPrinterThatAnswersTheQueryOnce()
         {
+            // Two printers answer the discovery's query at once and announce nothing themselves.
             var found = new List<PrinterEventArgs>();
-            var printer = new ServiceProfile("plotter1", "_ipp._tcp", 631, new[] { IPAddress.Parse("127.0.0.1") });
-            printer.AddProperty("ty", "DesignJet T650");
-            using (var responder = new ServiceDiscovery())
+            var plotter1 = new ServiceProfile("plotter1", "_ipp._tcp", 631, new[] { IPAddress.Parse("127.0.0.1") });
+            plotter1.AddProperty("ty", "DesignJet T650");
+            var plotter2 = new ServiceProfile("plotter2", "_ipps._tcp", 631, new[] { IPAddress.Parse("127.0.0.2") });
+            using (var responder1 = new ServiceDiscovery())
+            using (var responder2 = new ServiceDiscovery())
             {
-                responder.Advertise(printer);
-                responder.Mdns.Start();
+                responder1.Advertise(plotter1);
+                responder2.Advertise(plotter2);
                 var discovery = new DiscoveryManager(new MulticastDns());
                 discovery.PrinterDetected += (sender, e) => { lock (found) { found.Add(e); } };
 
-                Assert.Equal(HPDiscoveryError.Success, discovery.StartDiscovery());
-                for (int i = 0; i < 20 && found.Count == 0; i++)
+                // Each search reports both printers again.
+                for (int search = 1; search <= 5; search++)
                 {
-                    Thread.Sleep(250);
-                }
+                    Assert.Equal(HPDiscoveryError.Success, discovery.StartDiscovery());
+                    for (int i = 0; i < 20 && found.Count < 2 * search; i++)
+                    {
+                        Thread.Sleep(250);
+                    }
 
-                responder.Announce(printer);
-                Thread.Sleep(500);
-                Assert.Equal(HPDiscoveryError.Success, discovery.StopDiscovery());
+                    // The responders drop a query repeated within a second as a duplicate.
+                    Thread.Sleep(1500);
+                    Assert.Equal(HPDiscoveryError.Success, discovery.StopDiscovery());
+                    Assert.Equal(2 * search, found.Count);
+                }
             }
 
-            PrinterEventArgs detected = Assert.Single(found);
-            Assert.Equal("127.0.0.1", detected.Address);
-            Assert.Equal(printer.HostName.ToString(), detected.HostName);
+            PrinterEventArgs detected = found.Find(p => p.Address == "127.0.0.1");
+            Assert.Equal(plotter1.HostName.ToString(), detected.HostName);
             Assert.Equal("DesignJet T650", detected.Model);
             Assert.Equal(ConnectionType.IP, detected.ConnectionType);
+            Assert.Equal(5, found.FindAll(p => p.Address == "127.0.0.2").Count);
         }
     }
 }

@@ -5,6 +5,9 @@ using Com.Hp.Evraria.Lfp.Ins.Model.Enumerators;
 using Com.Hp.Evraria.Lfp.Ins.Presentation.Enumerators;
 using Com.Hp.Evraria.Lfp.Ins.Presentation.Installation;
 using System.Xml.Serialization;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
 using Microsoft.Win32;
 using Xunit;
 
@@ -19,12 +22,17 @@ namespace Wizard.Tests
             Sandbox.Use();
         }
 
+        private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+
+        private static readonly string ClickUninstaller = Path.Combine(Sandbox.Folder, "Click", "Uninstall Click.exe");
+
         [Fact]
         public void AFirstInstallationInstallsThePrintersDriverThroughTheElevatedHelperAndAMaintenanceUninstallRemovesIt()
         {
             string[] result = EntryAssemblyDomain.Run(InstallTheDriverOfAPrinter);
 
-            Assert.Equal(new[] { "LFPSA,AppCenter", "Success", "ProcessReadyCompleted", "True" }, result);
+            // The app followed the driver, and its protocol, registered at the wait's last check, was launched.
+            Assert.Equal(new[] { "LFPSA,AppCenter", "Success", "ProcessReadyCompleted", "True", "ProcessReadyCompleted", "True" }, result);
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "psa.inf")));
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "service.inf")));
             Assert.Equal("DesignJet T650 PSA", File.ReadAllText(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T650", "driver")));
@@ -33,16 +41,24 @@ namespace Wizard.Tests
                 Assert.Equal("127.0.0.1", queue.GetValue("Installed Queue Address"));
             }
 
-            // The maintenance wizard finds the installed driver through the queue that uses it.
+            // The app's uninstall command, a plain path with no special folder, is registered as it is.
+            using (var click = Registry.LocalMachine.OpenSubKey(Uninstall + @"\{C1}"))
+            {
+                Assert.Equal(ClickUninstaller + " /S", click.GetValue("QuietUninstallString"));
+            }
+
+            // The maintenance wizard finds the installed driver through the queue that uses it, and the app.
             var manager = new InstallationManager();
             var components = InstallationComponents.Installed(manager);
-            Assert.Equal(ComponentId.LFPSA, Assert.Single(components).Id);
+            Assert.Equal(new[] { ComponentId.LFPSA, ComponentId.AppCenter }, components.Select(x => x.Id).ToArray());
 
             Assert.Equal(HPDIIProcessError.Success, manager.StartUninstallation(components));
 
             Assert.True(components[0].IsReady);
             Assert.False(Directory.Exists(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T650")));
             Assert.False(File.Exists(Path.Combine(Sandbox.PrintSystem, "drivers", "DesignJet T650 PSA")));
+            Assert.Equal("/S\n", File.ReadAllText(ClickUninstaller + ".ran"));
+            Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
             Assert.Empty(InstallationComponents.Installed(manager));
             Assert.Null(Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T650"));
         }
@@ -71,7 +87,6 @@ namespace Wizard.Tests
         public void AnUpgradeCountsAndBuildsTheInstalledComponentsWithANewerVersion()
         {
             const string Printers = @"SYSTEM\CurrentControlSet\Control\Print\Printers";
-            const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             const string Driver = @"SYSTEM\CurrentControlSet\Control\Print\Environments\Windows x64\Drivers\Version-3\DesignJet T650 PSA";
             try
             {
@@ -121,6 +136,24 @@ namespace Wizard.Tests
             }
         }
 
+        [Fact]
+        public void TheFirmwareCheckComparesTheListedFirmwareWithThePrintersAsAVersion()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Sandbox.Folder, "firmware")).FullName;
+            File.WriteAllText(Path.Combine(folder, "printers.json"), "[{\"ModelName\":\"DesignJet T850\",\"FirmwareVersion\":\"2.10\",\"Culture\":\"Global\"}]");
+            string workingFolder = Directory.GetCurrentDirectory();
+            try
+            {
+                Directory.SetCurrentDirectory(folder);
+                Assert.True(CheckFirmware.CheckFirmware.UpdateNeeded("DesignJet T850", "2.9", "en-US"));
+                Assert.False(CheckFirmware.CheckFirmware.UpdateNeeded("DesignJet Q770", "2.9", "en-US"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingFolder);
+            }
+        }
+
         private static void Set(string keyPath, string name, string value)
         {
             using (var key = Registry.LocalMachine.CreateSubKey(keyPath))
@@ -130,19 +163,57 @@ namespace Wizard.Tests
         }
 
         /// <summary>
-        /// The wizard's components for the printer it found, of which the driver is installed.
+        /// The wizard's components for the printer it found: the driver, then the app, whose
+        /// installer is a script: the software list holds no app, so its download fails and the given
+        /// file runs.
         /// </summary>
         private static void InstallTheDriverOfAPrinter()
         {
             Sandbox.Use();
+            BasicConfigurator.Configure(new ProtocolRegisteredAtTheLastCheck());
             var manager = new InstallationManager();
             var components = InstallationComponents.ForPrinter("IXVEVO DesignJet T650 Printer", "127.0.0.1", manager);
             InstallConfigurationBase driver = components[0];
+            InstallConfigurationBase app = components[1];
             Sandbox.Inf(driver.FilePath, "[Models]\n\"DesignJet T650 PSA\" = PSA\n");
             Sandbox.Inf(driver.ExtensionFilePath);
+            app.FilePath = Sandbox.Script(Path.Combine(Sandbox.Folder, "Click", "ClickSetup.exe"), "mkdir -p \"$XDG_CONFIG_HOME/hpclick\"");
+            app.WaitForExit = false;
+            app.UninstallCommand = Sandbox.Script(ClickUninstaller, "echo \"$@\" > \"$0.ran\"") + " /S";
+            Set(Uninstall + @"\{C1}", "DisplayName", "Click");
 
-            HPDIIProcessError result = manager.StartInstallation(new[] { driver }, HPDesignjetTypeOfInstallation.FirstInstallation, false);
-            EntryAssemblyDomain.Keep(string.Join(",", components.Select(x => x.Id)), result, driver.ProcessStatus, driver.IsReady);
+            HPDIIProcessError result;
+            using (new PelriRix.Tests.SoftwareListServer(Directory.CreateDirectory(Path.Combine(Sandbox.Folder, "software")).FullName))
+            {
+                result = manager.StartInstallation(new[] { driver, app }, HPDesignjetTypeOfInstallation.FirstInstallation, false);
+            }
+
+            EntryAssemblyDomain.Keep(string.Join(",", components.Select(x => x.Id)), result, driver.ProcessStatus, driver.IsReady, app.ProcessStatus, ProtocolRegisteredAtTheLastCheck.Launched);
+        }
+
+        /// <summary>
+        /// Registers the app's hppreview protocol when the wizard's wait for it starts its last
+        /// check, and notes whether the wizard then launched it.
+        /// </summary>
+        private class ProtocolRegisteredAtTheLastCheck : AppenderSkeleton
+        {
+            private int retries;
+
+            public static bool Launched { get; private set; }
+
+            protected override void Append(LoggingEvent loggingEvent)
+            {
+                string message = loggingEvent.RenderedMessage;
+                if (message.EndsWith("Retrying custom protocol search.") && ++this.retries == 5)
+                {
+                    using (var key = Registry.ClassesRoot.CreateSubKey("hppreview"))
+                    {
+                        key.SetValue("URL Protocol", string.Empty);
+                    }
+                }
+
+                Launched |= message.Contains("Custom protocol starting") || message.Contains("Error launching custom protocol");
+            }
         }
     }
 }

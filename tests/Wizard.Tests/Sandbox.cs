@@ -29,6 +29,7 @@ namespace Wizard.Tests
             Directory.CreateDirectory(PrintSystem);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "machine"));
             Environment.SetEnvironmentVariable("HOME", Folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, ".config"));
             Environment.SetEnvironmentVariable("LFP_PRINT_SYSTEM", PrintSystem);
             Environment.SetEnvironmentVariable("PATH", Path.Combine(root, "stubs", "windows") + ":" + AppDomain.CurrentDomain.BaseDirectory + ":" + Environment.GetEnvironmentVariable("PATH"));
             ConfigManager.Deserialize<ConfigData>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "config", "InstallerConfiguration.xml"));
@@ -38,6 +39,17 @@ namespace Wizard.Tests
 
         public static void Use()
         {
+        }
+
+        /// <summary>
+        /// Writes an executable shell script that runs the given commands, and gives its path.
+        /// </summary>
+        public static string Script(string path, string commands)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "#!/bin/sh\n" + commands + "\n");
+            Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+            return path;
         }
 
         /// <summary>

@@ -45,19 +45,17 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Wrappers
 
             // Duplicate messages are dropped and only IPv4 is used; the IPv4 check in
             // OnMessageReceived filters again at delivery time.
-            mDnsService = new ServiceDiscovery();
-            mDnsService.Mdns.IgnoreDuplicateMessages = true;
-            mDnsService.Mdns.UseIpv6 = false;
+            mDnsService = new ServiceDiscovery(new MulticastService { IgnoreDuplicateMessages = true, UseIpv6 = false });
 
             // Both answers and queries are forwarded, so a printer that announces itself through a
             // query is also reported.
             mDnsService.Mdns.AnswerReceived += this.OnMessageReceived;
             mDnsService.Mdns.QueryReceived += this.OnMessageReceived;
-            // Queries for plain and secure IPP print services are issued before the listener
-            // starts.
+            // The listener starts once, before the queries for plain and secure IPP print
+            // services are issued, so that no answer is lost.
+            mDnsService.Mdns.Start();
             mDnsService.QueryUnicastServiceInstances("_ipp._tcp");
             mDnsService.QueryUnicastServiceInstances("_ipps._tcp");
-            mDnsService.Mdns.Start();
         }
 
         /// <summary>
@@ -75,6 +73,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Wrappers
             mDnsService.Mdns.AnswerReceived -= this.OnMessageReceived;
             mDnsService.Mdns.QueryReceived -= this.OnMessageReceived;
             mDnsService.Mdns.Stop();
+            mDnsService.Mdns.Dispose();
             mDnsService.Dispose();
             mDnsService = null;
         }

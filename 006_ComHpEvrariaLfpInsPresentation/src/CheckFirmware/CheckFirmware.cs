@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.IO;
+using Com.Hp.Evraria.Lfp.Ins.Infrastructure.Utilities;
 
 namespace CheckFirmware
 {
@@ -36,10 +37,8 @@ namespace CheckFirmware
                 {
                     if (printer.Culture.Equals(culture) || printer.Culture == "Global")
                     {
-                        // An update is needed when the listed version sorts after the printer's
-                        // version by ordinal string order; for example "2.10" sorts before "2.9",
-                        // so the comparison is character by character, not numeric.
-                        needsUpdate = string.Compare(printer.FirmwareVersion, firmwareVersion, StringComparison.Ordinal) > 0;
+                        // An update is needed when the listed version is newer than the printer's.
+                        needsUpdate = HPDesignjetVersion.IsNewVersionAvailable(firmwareVersion, printer.FirmwareVersion);
                         break;
                     }
                 }

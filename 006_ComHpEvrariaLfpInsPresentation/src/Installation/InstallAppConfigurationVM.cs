@@ -191,8 +191,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     }
                 }
 
-                // The process is configured and disposed here without Start being called, so no
-                // uninstaller runs and the method reports Success after the fixed delay.
+                // The uninstaller runs to its end before the method reports.
                 using (Process uninstall = new Process())
                 {
                     uninstall.StartInfo.FileName = "cmd.exe";
@@ -202,6 +201,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     uninstall.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     uninstall.StartInfo.RedirectStandardOutput = false;
                     uninstall.StartInfo.Verb = "runas";
+                    uninstall.Start();
+                    uninstall.WaitForExit();
                 }
 
                 Thread.Sleep(3000);

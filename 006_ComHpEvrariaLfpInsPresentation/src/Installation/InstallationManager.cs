@@ -219,21 +219,21 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         /// <summary>
         /// Checks up to 6 times with 5 pauses of 2 seconds, about 10 seconds in all. It returns
-        /// false when the key is still missing after the last pause, and also when the key only
-        /// appears on the sixth check, because by then retries is 0.
+        /// false when the key is still missing after the last pause.
         /// </summary>
         private bool WaitForCustomProtocol()
         {
             int retries = 5;
+            bool found;
             // wait a bit for subkey to be fully written
-            while ((TestCustomProtocol() == false) && (retries > 0))
+            while (((found = TestCustomProtocol()) == false) && (retries > 0))
             {
                 Thread.Sleep(2000);
                 retries -= 1;
                 HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:WaitForCustomProtocol() ---> Retrying custom protocol search.");
             }
 
-            return retries > 0;
+            return found;
         }
 
         /// <summary>
@@ -917,11 +917,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// <summary>
         /// Only a leading token from % to % is handled. Because .* is greedy, the token runs to the
         /// last % in the string. An unknown token is kept as its upper-case text. A command with no
-        /// leading token gives an empty string, not the command itself.
+        /// leading token is returned unchanged.
         /// </summary>
         private static string ParseSpecialFolder(string uninstallCommand, RegistryView registryView)
         {
-            string result = string.Empty;
+            string result = uninstallCommand;
             string pathFound = string.Empty;
             string regexPattern = @"^%.*%";
 
