@@ -8,7 +8,7 @@ namespace ElevatedProcess.Tests
     public class ElevatedProcessTests
     {
         private const string Product = @"SOFTWARE\IXVEVO\IXVEVO Large Format Installer\Products\IXVEVO DesignJet and PageWide XL";
-        private const string QueueName = "IXVEVO DesignJet T650 (Office)";
+        private const string QueueName = "IXVEVO DesignJet T850 (Office)";
 
         [Fact]
         public void InstallsTheDriversCreatesTheQueueGrantsRenamesAndRecordsIt()

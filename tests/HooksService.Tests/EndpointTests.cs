@@ -10,9 +10,9 @@ using Xunit;
 namespace HooksService.Tests
 {
     /// <summary>
-    /// Jobs H2-H7: each endpoint called by name through the running service's endpoint server
+    /// Each endpoint called by name through the running service's endpoint server
     /// (ServiceController on NetComLibraryWrapper and the hpincl stand-in). There is no Windows user
-    /// session here, so H3-H6 answer what the code answers without one.
+    /// session here, so the endpoints that need one answer what the code answers without one.
     /// </summary>
     [Collection("HooksService")]
     public class EndpointTests : IClassFixture<StandIns>

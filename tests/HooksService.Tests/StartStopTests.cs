@@ -5,7 +5,7 @@ using Xunit;
 namespace HooksService.Tests
 {
     /// <summary>
-    /// Job H1: mono-service starts the service, which reads its config, logs, exempts the Click app
+    /// mono-service starts the service, which reads its config, logs, exempts the Click app
     /// from loopback isolation (stubs/windows/powershell.exe) and opens the endpoint server; stop closes it.
     /// </summary>
     [Collection("HooksService")]

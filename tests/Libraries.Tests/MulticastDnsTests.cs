@@ -16,7 +16,7 @@ namespace Libraries.Tests
             // Two printers answer the discovery's query at once and announce nothing themselves.
             var found = new List<PrinterEventArgs>();
             var plotter1 = new ServiceProfile("plotter1", "_ipp._tcp", 631, new[] { IPAddress.Parse("127.0.0.1") });
-            plotter1.AddProperty("ty", "DesignJet T650");
+            plotter1.AddProperty("ty", "DesignJet T850");
             var plotter2 = new ServiceProfile("plotter2", "_ipps._tcp", 631, new[] { IPAddress.Parse("127.0.0.2") });
             using (var responder1 = new ServiceDiscovery())
             using (var responder2 = new ServiceDiscovery())
@@ -44,7 +44,7 @@ namespace Libraries.Tests
 
             PrinterEventArgs detected = found.Find(p => p.Address == "127.0.0.1");
             Assert.Equal(plotter1.HostName.ToString(), detected.HostName);
-            Assert.Equal("DesignJet T650", detected.Model);
+            Assert.Equal("DesignJet T850", detected.Model);
             Assert.Equal(ConnectionType.IP, detected.ConnectionType);
             Assert.Equal(5, found.FindAll(p => p.Address == "127.0.0.2").Count);
         }

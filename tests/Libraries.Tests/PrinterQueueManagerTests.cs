@@ -7,7 +7,7 @@ namespace Libraries.Tests
 {
     public class PrinterQueueManagerTests
     {
-        private const string Driver = "DesignJet T650 PSA";
+        private const string Driver = "DesignJet T850 PSA";
 
         [Fact]
         public void RemovesAQueueAndThenTheDriverItNoLongerUses()

@@ -9,7 +9,7 @@ using Xunit;
 namespace PelriRix.Tests
 {
     /// <summary>
-    /// Job C1: the model that MainWindow builds downloads the newest Click named by the software
+    /// The model that MainWindow builds downloads the newest Click named by the software
     /// list (the stand-in in stubs/swls) and runs it silently.
     /// </summary>
     public sealed class DownloaderModelTests : IDisposable

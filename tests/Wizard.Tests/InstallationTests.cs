@@ -32,11 +32,11 @@ namespace Wizard.Tests
             string[] result = EntryAssemblyDomain.Run(InstallTheDriverOfAPrinter);
 
             // The app followed the driver, and its protocol, registered at the wait's last check, was launched.
-            Assert.Equal(new[] { "LFPSA,AppCenter", "Success", "ProcessReadyCompleted", "True", "ProcessReadyCompleted", "True" }, result);
+            Assert.Equal(new[] { "LFPSA,Machan", "Success", "ProcessReadyCompleted", "True", "ProcessReadyCompleted", "True" }, result);
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "psa.inf")));
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "service.inf")));
-            Assert.Equal("DesignJet T650 PSA", File.ReadAllText(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T650", "driver")));
-            using (var queue = Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T650"))
+            Assert.Equal("DesignJet T850 PSA", File.ReadAllText(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T850", "driver")));
+            using (var queue = Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T850"))
             {
                 Assert.Equal("127.0.0.1", queue.GetValue("Installed Queue Address"));
             }
@@ -50,17 +50,17 @@ namespace Wizard.Tests
             // The maintenance wizard finds the installed driver through the queue that uses it, and the app.
             var manager = new InstallationManager();
             var components = InstallationComponents.Installed(manager);
-            Assert.Equal(new[] { ComponentId.LFPSA, ComponentId.AppCenter }, components.Select(x => x.Id).ToArray());
+            Assert.Equal(new[] { ComponentId.LFPSA, ComponentId.Machan }, components.Select(x => x.Id).ToArray());
 
             Assert.Equal(HPDIIProcessError.Success, manager.StartUninstallation(components));
 
             Assert.True(components[0].IsReady);
-            Assert.False(Directory.Exists(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T650")));
-            Assert.False(File.Exists(Path.Combine(Sandbox.PrintSystem, "drivers", "DesignJet T650 PSA")));
+            Assert.False(Directory.Exists(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T850")));
+            Assert.False(File.Exists(Path.Combine(Sandbox.PrintSystem, "drivers", "DesignJet T850 PSA")));
             Assert.Equal("/S\n", File.ReadAllText(ClickUninstaller + ".ran"));
             Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
             Assert.Empty(InstallationComponents.Installed(manager));
-            Assert.Null(Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T650"));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T850"));
         }
 
         [Fact]
@@ -87,11 +87,11 @@ namespace Wizard.Tests
         public void AnUpgradeCountsAndBuildsTheInstalledComponentsWithANewerVersion()
         {
             const string Printers = @"SYSTEM\CurrentControlSet\Control\Print\Printers";
-            const string Driver = @"SYSTEM\CurrentControlSet\Control\Print\Environments\Windows x64\Drivers\Version-3\DesignJet T650 PSA";
+            const string Driver = @"SYSTEM\CurrentControlSet\Control\Print\Environments\Windows x64\Drivers\Version-3\DesignJet T850 PSA";
             try
             {
                 // A queue of the configured driver and the Click app, both older than configured.
-                Set(Printers + @"\Plotter", "Printer Driver", "DesignJet T650 PSA");
+                Set(Printers + @"\Plotter", "Printer Driver", "DesignJet T850 PSA");
                 Set(Driver, "DriverVersion", "24.0.0.0");
                 Set(Uninstall + @"\{C1}", "DisplayName", "Click");
                 Set(Uninstall + @"\{C1}", "DisplayVersion", "0.9.0.0");
@@ -99,12 +99,12 @@ namespace Wizard.Tests
 
                 Assert.Equal(2, manager.CountComponentsToUpgrade());
                 var components = InstallationComponents.ToUpgrade(manager);
-                Assert.Equal(new[] { ComponentId.LFPSA, ComponentId.AppCenter }, components.Select(x => x.Id).ToArray());
+                Assert.Equal(new[] { ComponentId.LFPSA, ComponentId.Machan }, components.Select(x => x.Id).ToArray());
                 Assert.Equal(@"Drivers\PSA\psa.inf", components[0].FilePath);
 
                 Set(Driver, "DriverVersion", "24.1.9.0");
                 Assert.Equal(1, manager.CountComponentsToUpgrade());
-                Assert.Equal(ComponentId.AppCenter, Assert.Single(InstallationComponents.ToUpgrade(manager)).Id);
+                Assert.Equal(ComponentId.Machan, Assert.Single(InstallationComponents.ToUpgrade(manager)).Id);
             }
             finally
             {
@@ -117,7 +117,7 @@ namespace Wizard.Tests
         [Fact]
         public void TheSelectedComponentsAreKeptInTheInstallersFile()
         {
-            var components = InstallationComponents.ForPrinter("DesignJet T1700", "127.0.0.1", new InstallationManager());
+            var components = InstallationComponents.ForPrinter("DesignJet Q770", "127.0.0.1", new InstallationManager());
             ConfigurationManager.Instance.InstallationInfo.ComponentsSelectedList.Clear();
             foreach (var component in components)
             {
@@ -131,8 +131,8 @@ namespace Wizard.Tests
                 var saved = (InstallationConfiguration)new XmlSerializer(typeof(InstallationConfiguration)).Deserialize(file);
                 Assert.Collection(
                     saved.ComponentsSelectedList,
-                    x => Assert.True(x is InstallDriverConfigurationVM && x.Id == ComponentId.LFPSA && x.QueueName == "DesignJet T1700" && x.Address == "127.0.0.1" && x.IsSelected),
-                    x => Assert.True(x is InstallAppConfigurationVM && x.Id == ComponentId.AppCenter && x.RegistryEntry == "Click"));
+                    x => Assert.True(x is InstallDriverConfigurationVM && x.Id == ComponentId.LFPSA && x.QueueName == "DesignJet Q770" && x.Address == "127.0.0.1" && x.IsSelected),
+                    x => Assert.True(x is InstallAppConfigurationVM && x.Id == ComponentId.Machan && x.RegistryEntry == "Click"));
             }
         }
 
@@ -172,10 +172,10 @@ namespace Wizard.Tests
             Sandbox.Use();
             BasicConfigurator.Configure(new ProtocolRegisteredAtTheLastCheck());
             var manager = new InstallationManager();
-            var components = InstallationComponents.ForPrinter("IXVEVO DesignJet T650 Printer", "127.0.0.1", manager);
+            var components = InstallationComponents.ForPrinter("IXVEVO DesignJet T850 Printer", "127.0.0.1", manager);
             InstallConfigurationBase driver = components[0];
             InstallConfigurationBase app = components[1];
-            Sandbox.Inf(driver.FilePath, "[Models]\n\"DesignJet T650 PSA\" = PSA\n");
+            Sandbox.Inf(driver.FilePath, "[Models]\n\"DesignJet T850 PSA\" = PSA\n");
             Sandbox.Inf(driver.ExtensionFilePath);
             app.FilePath = Sandbox.Script(Path.Combine(Sandbox.Folder, "Click", "ClickSetup.exe"), "mkdir -p \"$XDG_CONFIG_HOME/hpclick\"");
             app.WaitForExit = false;
