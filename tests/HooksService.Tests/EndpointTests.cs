@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using HooksService.Model;
 using HooksService.Model.Interfaces;
@@ -42,14 +41,10 @@ namespace HooksService.Tests
         {
             Assert.Equal("OK\tError: no parameter", ServiceRun.Call("InstallLatestClick", ""));
 
-            Process softwareList = standIns.StartSoftwareList();
-            try
+            // The software-list stand-in is held only while needed: other test projects use its address too.
+            using (new PelriRix.Tests.SoftwareListServer(Path.Combine(standIns.Root, "software")))
             {
                 Assert.Equal("OK\tok", ServiceRun.Call("InstallLatestClick", "dave||||"));
-            }
-            finally
-            {
-                StandIns.Stop(softwareList);
             }
             string log = standIns.Service.Log;
             Assert.Contains("Running downloader as user at location", log);

@@ -2,16 +2,15 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace HooksService.Tests
 {
     /// <summary>
     /// The service with the stand-ins its endpoints reach: the printer (stubs/printer) on 127.0.0.57:80
-    /// with one profile, and on demand the software-list server (stubs/swls, which needs
-    /// stubs/swls/setup.sh run as root) offering one Click version. The ICC sync writes into
-    /// temporary folders.
+    /// with one profile, and a software folder offering one Click version, which a test serves
+    /// through the software-list stand-in (stubs/swls, which needs stubs/swls/setup.sh run as root).
+    /// The ICC sync writes into temporary folders.
     /// </summary>
     public sealed class StandIns : IDisposable
     {
@@ -46,22 +45,6 @@ namespace HooksService.Tests
                 Stop(printer);
                 throw;
             }
-        }
-
-        /// <summary>
-        /// Starts the software-list stand-in, to be held only while a test needs it: other test
-        /// projects use its address too, and it waits up to a minute for its port.
-        /// </summary>
-        public Process StartSoftwareList()
-        {
-            Process softwareList = StartPython("swls/swls.py", $"\"{Path.Combine(Root, "software")}\"");
-            Task<string> ready = Task.Run(() => softwareList.StandardOutput.ReadLine());
-            if (!ready.Wait(TimeSpan.FromSeconds(75)) || ready.Result != "ready")
-            {
-                Stop(softwareList);
-                Assert.Fail("software-list stand-in did not start; was stubs/swls/setup.sh run?");
-            }
-            return softwareList;
         }
 
         public static void Stop(Process standIn)

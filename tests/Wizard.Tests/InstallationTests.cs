@@ -17,14 +17,14 @@ namespace Wizard.Tests
     {
         private const string Product = @"SOFTWARE\IXVEVO\IXVEVO Large Format Installer\Products\IXVEVO DesignJet and PageWide XL";
 
+        private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+
+        private static readonly string ClickUninstaller = Path.Combine(Sandbox.Folder, "Click", "Uninstall Click.exe");
+
         public InstallationTests()
         {
             Sandbox.Use();
         }
-
-        private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-
-        private static readonly string ClickUninstaller = Path.Combine(Sandbox.Folder, "Click", "Uninstall Click.exe");
 
         [Fact]
         public void AFirstInstallationInstallsThePrintersDriverThroughTheElevatedHelperAndAMaintenanceUninstallRemovesIt()
