@@ -25,6 +25,15 @@ namespace Libraries.Tests
             }
 
             Assert.Equal("24.1.9.0", data.DriverList.Single().OSList.Single().VersionNumber);
+
+            // A file that may only be read (here: held open by a reader that shares it for reading
+            // only) is read as well.
+            using (new FileStream(Path.Combine("config", "InstallerConfiguration.xml"), FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                ConfigManager.Deserialize<ConfigData>(Path.Combine("config", "InstallerConfiguration.xml"));
+            }
+
+            Assert.NotNull(ConfigManager.ConfigData);
         }
 
         [Fact]

@@ -159,8 +159,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Model.AppSettings
                 HPDIntegratedInstallerLogger.Logger.Debug("ConfigurationManager:DeserializeXML<T>() - Create a new file stream." + filePath);
                 // FileMode.Open throws FileNotFoundException when the file is absent; a relative
                 // path such as the configuration file path is resolved against the current working
-                // directory.
-                fs = new FileStream(filePath, FileMode.Open);
+                // directory. The file is only read, so it may lie where the user cannot write.
+                fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 
                 HPDIntegratedInstallerLogger.Logger.Debug("ConfigurationManager:DeserializeXML<T>() - Create a new file XmlTextReader.");
                 // A null XmlResolver stops the reader from fetching external entities or DTDs
