@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using HooksService.Model;
 using HooksService.Model.Interfaces;
 using HooksService.Model.Wrappers;
@@ -96,6 +97,10 @@ namespace HooksService.Tests
         [Fact]
         public void IccSyncStartsASyncPassAgainstThePrinter()
         {
+            // A URL without the model, or a name alone, ends its pass; the service keeps answering.
+            Assert.Equal("OK\tok", ServiceRun.Call("IccSync", StandIns.PrinterUrl));
+            Assert.Equal("OK\tok", ServiceRun.Call("IccSync", "queue"));
+            Thread.Sleep(1000);
             Assert.Equal("OK\tok", ServiceRun.Call("IccSync", "queue||||" + StandIns.PrinterUrl + "||||Dune"));
 
             string synced = Path.Combine(standIns.ColorFolder, "queue_Glossy.icc");

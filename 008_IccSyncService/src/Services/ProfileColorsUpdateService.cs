@@ -54,7 +54,7 @@ namespace IccSyncService.Services
         public async Task<bool> UpdateProcessAsync(CancellationToken cancelationToken, string param)
         {
             // The parameter holds name, URL and model joined by "||||"; without the separator only
-            // two elements exist, so reading index 2 below throws.
+            // the URL is given, and no model, so the printer is skipped.
             string[] paramArray = UnfoldParams(param);
 
             bool initSuccessful = InitProcessUpdate();
@@ -63,7 +63,7 @@ namespace IccSyncService.Services
             int indiceUltimaDosPuntos = paramArray[1].LastIndexOf(':');
             string printerUrl = paramArray[1].Replace("ipps","http").Substring(0, indiceUltimaDosPuntos);
             
-            string printerModel = paramArray[2];
+            string printerModel = paramArray.Length > 2 ? paramArray[2] : string.Empty;
 
             ExecuteProcessUpdate(printerName, printerUrl, printerModel);
 

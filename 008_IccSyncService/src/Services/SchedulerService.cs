@@ -28,8 +28,8 @@ namespace IccSyncService.Services
         }
 
         /// <summary>
-        /// This method is async void, so callers cannot await it, and any exception other than a
-        /// cancellation is not passed back to them.
+        /// This method is async void, so callers cannot await it: a failed pass is logged here and
+        /// recorded as failed, so that it cannot end the process.
         /// </summary>
         public async void ExecuteSchedulerAsync(CancellationToken cancellationtoken, string param)
         {
@@ -41,6 +41,11 @@ namespace IccSyncService.Services
                 RecordUpdate(result);
             }
             catch (TaskCanceledException) { }
+            catch (Exception e)
+            {
+                m_logger.LogError(e, $"Updating profiles failed: {e.Message}");
+                RecordUpdate(false);
+            }
         }
 
         private void RecordUpdate(bool result)
