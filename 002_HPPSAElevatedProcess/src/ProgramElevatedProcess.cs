@@ -144,9 +144,10 @@ namespace HPPSAElevatedProcess
                             // returned when name resolution fails, and the permission and rename
                             // steps then act on that empty name.
                             var resultDnsSdName = ObtainDnsNameByIpp(auxAddressToCheck, prmng);
-                            // Permissions are granted before the rename, while the queue still
-                            // carries the name found through DNS.
-                            SetPrinterPermissions(resultDnsSdName, "Everyone");
+                            // Permissions are granted to the Administrators group, named in the
+                            // system language, before the rename, while the queue still carries
+                            // the name found through DNS.
+                            SetPrinterPermissions(resultDnsSdName, new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null).Translate(typeof(NTAccount)).Value);
                             prmng.RenamePrinterQueue(resultDnsSdName, dnsName);
                         }
                     }
@@ -216,7 +217,7 @@ namespace HPPSAElevatedProcess
                             ManagementObject trusteeClassInstance = trusteeClass.CreateInstance();
                             ManagementObject trustee = (ManagementObject)trusteeClassInstance;
 
-                            trustee["Name"] = "Administrators";
+                            trustee["Name"] = adminGroup;
                             // The group name is translated to its SID, so the ACE is bound to the
                             // SID rather than the localized account name. Translate throws for an
                             // unknown account, which the catch below only logs.
@@ -284,11 +285,10 @@ namespace HPPSAElevatedProcess
                 else
                 {
                     HPDIntegratedInstallerLogger.Logger.Info("ProgramElevatedProcess.InstallPsaInf() --> Uri " + uriString + " could not be validated.");
-                    return;
+                    Environment.Exit(-1);
                 }
             }
-            // Reached only when -pathservice is absent; an unvalidated URI returns above without
-            // exiting, so installation continues.
+            // Reached only when -pathservice is absent.
             HPDIntegratedInstallerLogger.Logger.Error("ProgramElevatedProcess.InstallServiceInf() --> command fails.");
             Environment.Exit(-1);
         }
@@ -315,10 +315,10 @@ namespace HPPSAElevatedProcess
                 else
                 {
                     HPDIntegratedInstallerLogger.Logger.Info("ProgramElevatedProcess.InstallPsaInf() --> Uri " + uriString + " could not be validated.");
-                    return;
+                    Environment.Exit(-1);
                 }
             }
-            // Reached only when -pathpsa is absent; an unvalidated URI only logs and returns.
+            // Reached only when -pathpsa is absent.
             HPDIntegratedInstallerLogger.Logger.Error("ProgramElevatedProcess.InstallPsaInf() --> command fails.");
             Environment.Exit(-1);
         }

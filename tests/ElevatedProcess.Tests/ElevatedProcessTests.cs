@@ -29,7 +29,7 @@ namespace ElevatedProcess.Tests
                 string queue = Path.Combine(program.PrintSystem, "queues", QueueName);
                 Assert.Equal(2, Directory.GetDirectories(Path.Combine(program.PrintSystem, "queues")).Length);
                 Assert.Equal("http://127.0.0.1:631/ipp/print", File.ReadAllText(Path.Combine(queue, "port")));
-                Assert.Contains("0\t0\t983100\tS-1-1-0\tAdministrators", File.ReadAllLines(Path.Combine(queue, "dacl")));
+                Assert.Contains("0\t0\t983100\tS-1-5-32-544\tBUILTIN\\Administrators", File.ReadAllLines(Path.Combine(queue, "dacl")));
 
                 string installed = Product + @"\Queues Installed\" + QueueName;
                 Assert.Equal(QueueName, program.Registry(installed, "Installed Queue Name"));
@@ -92,6 +92,14 @@ namespace ElevatedProcess.Tests
                 Assert.Equal(new[] { "psa.inf" }, Directory.GetFiles(Path.Combine(program.PrintSystem, "driverstore")).Select(Path.GetFileName));
                 Assert.False(Directory.Exists(Path.Combine(program.PrintSystem, "queues")));
                 Assert.Null(program.Registry(Product, "Installer Name"));
+            }
+
+            // A driver package path that is no absolute file path ends the run in the same way.
+            using (var program = new ElevatedProgram())
+            {
+                Assert.Equal(255, program.Run("-pathpsa", "psa.inf", "-pathservice", program.Inf("svc.inf"), "-ip", "127.0.0.1", "-dns", QueueName));
+
+                Assert.False(Directory.Exists(Path.Combine(program.PrintSystem, "queues")));
             }
         }
     }
