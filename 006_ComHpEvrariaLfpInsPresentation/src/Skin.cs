@@ -41,13 +41,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
                 throw new ArgumentNullException("assemblyFilePath");
             }
 
-            if (assemblyFilePath.IsWellFormedOriginalString())
+            if (!assemblyFilePath.IsWellFormedOriginalString())
             {
                 throw new ArgumentException("assemblyFilePath references a malformed Uri");
             }
 
-            m_currentDirectory = Path.GetDirectoryName(assemblyFilePath.ToString());
-            ReadSkinConfigFile(assemblyFilePath.ToString());
+            m_currentDirectory = Path.GetDirectoryName(assemblyFilePath.LocalPath);
+            ReadSkinConfigFile(assemblyFilePath.LocalPath);
         }
 
         private Skin(string assemblyFilePath)
@@ -118,6 +118,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
                     SkinConfig skinConfig = (SkinConfig)deserializer.Deserialize(reader);
                     ParseSkingConfig(skinConfig);
                 }
+            }
+            else
+            {
+                throw new FileNotFoundException("skin config file not found.", assemblyFilePath);
             }
         }
 

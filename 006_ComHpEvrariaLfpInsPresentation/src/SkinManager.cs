@@ -31,7 +31,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
         public SkinManager()
         {
             var actualDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase) ?? Environment.CurrentDirectory;
-            this.AddSkinsFolder(new Uri(actualDir, UriKind.RelativeOrAbsolute));
+            this.AddSkinsFolder(new Uri(new Uri(actualDir, UriKind.RelativeOrAbsolute).AbsoluteUri));
         }
 
         public static void ApplySkinToApplication(ISkin skin)
@@ -100,7 +100,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
                 throw new ArgumentNullException("skinsPath");
             }
 
-            if (skinsPath.IsWellFormedOriginalString())
+            if (!skinsPath.IsWellFormedOriginalString())
             {
                 throw new ArgumentException("skinsPath references a malformed Uri");
             }
@@ -134,7 +134,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
             return (
                 from skin in
                     (from entry in m_skinsCatalog
-                     where skinName.Contains(entry.Value.Name)
+                     where entry.Value.Name == skinName
                      select entry)
                 select skin.Value).FirstOrDefault();
         }
@@ -186,7 +186,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
 
             foreach (string skin in configFiles)
             {
-                var skinInstance = new Skin(new Uri(Uri.UnescapeDataString(skin), UriKind.Relative));
+                var skinInstance = new Skin(new Uri(new Uri(skin).AbsoluteUri));
                 string skinKey = CompoundSkinIdentifier(skinInstance);
 
                 if (!IsTheSkinAddedPreviously(skinKey))
