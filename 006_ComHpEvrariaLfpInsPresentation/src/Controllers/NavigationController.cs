@@ -290,60 +290,62 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Controllers
                 // The window and pages hold the view model as their DataContext, so it is disposed
                 // when the window closes.
                 WizardInstallationBase wizardFirstInstallationViewModel = new WizardFirstInstallationVM(discoveryManager);
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  BEGIN.");
-                // The pages must exist before InitializeObject, since the view model receives
-                // this controller and may read the page properties.
-                this.welcomePage = new WelcomePage();
-                this.discoveryPrintersPage = new DiscoveryPrintersPage();
-                this.discoveryNotFoundPage = new DiscoveryNotFoundPage();
-                this.componentsToInstallPage = new ComponentsToInstallPage();
-                this.selectConnectionTypePage = new SelectConnectionTypePage();
-                this.selectInstallationTypePage = new SelectInstallationTypePage();
-                this.installingComponentsPage = new InstallingComponentsPage();
-                this.finishedInstallationPage = new FinishedInstallationPage();
-                this.finishedPage = new FinishedPage();
-
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  InitializeObject");
-                wizardFirstInstallationViewModel.InitializeObject(this);
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Assign Data Contexts");
-
-                this.welcomePage.DataContext = wizardFirstInstallationViewModel;
-                this.discoveryPrintersPage.DataContext = wizardFirstInstallationViewModel;
-                this.discoveryNotFoundPage.DataContext = wizardFirstInstallationViewModel;
-                this.componentsToInstallPage.DataContext = wizardFirstInstallationViewModel;
-                this.selectConnectionTypePage.DataContext = wizardFirstInstallationViewModel;
-                this.selectInstallationTypePage.DataContext = wizardFirstInstallationViewModel;
-                this.installingComponentsPage.DataContext = wizardFirstInstallationViewModel;
-                this.finishedInstallationPage.DataContext = wizardFirstInstallationViewModel;
-                this.finishedPage.DataContext = wizardFirstInstallationViewModel;
-
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Create the New Wizard Installation Base");
-                this.wizardFirstInstallationView = new WizardFirstInstallationView(wizardFirstInstallationViewModel);
-                this.wizardFirstInstallationView.DataContext = wizardFirstInstallationViewModel;
-                this.wizardFirstInstallationView.Closed += (sender, e) => wizardFirstInstallationViewModel.Dispose();
-
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Show Wizard First Installation");
-
-                // Topmost is set on and then off around Show so the new window opens in front
-                // without staying above other windows.
-                this.wizardFirstInstallationView.Topmost = true;
-
-                // In silent mode the window is shown only when Show is also requested;
-                // otherwise the wizard is created but stays hidden.
-                if (ParameterParser.Silent)
                 {
-                    if (ParameterParser.Show)
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  BEGIN.");
+                    // The pages must exist before InitializeObject, since the view model receives
+                    // this controller and may read the page properties.
+                    this.welcomePage = new WelcomePage();
+                    this.discoveryPrintersPage = new DiscoveryPrintersPage();
+                    this.discoveryNotFoundPage = new DiscoveryNotFoundPage();
+                    this.componentsToInstallPage = new ComponentsToInstallPage();
+                    this.selectConnectionTypePage = new SelectConnectionTypePage();
+                    this.selectInstallationTypePage = new SelectInstallationTypePage();
+                    this.installingComponentsPage = new InstallingComponentsPage();
+                    this.finishedInstallationPage = new FinishedInstallationPage();
+                    this.finishedPage = new FinishedPage();
+
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  InitializeObject");
+                    wizardFirstInstallationViewModel.InitializeObject(this);
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Assign Data Contexts");
+
+                    this.welcomePage.DataContext = wizardFirstInstallationViewModel;
+                    this.discoveryPrintersPage.DataContext = wizardFirstInstallationViewModel;
+                    this.discoveryNotFoundPage.DataContext = wizardFirstInstallationViewModel;
+                    this.componentsToInstallPage.DataContext = wizardFirstInstallationViewModel;
+                    this.selectConnectionTypePage.DataContext = wizardFirstInstallationViewModel;
+                    this.selectInstallationTypePage.DataContext = wizardFirstInstallationViewModel;
+                    this.installingComponentsPage.DataContext = wizardFirstInstallationViewModel;
+                    this.finishedInstallationPage.DataContext = wizardFirstInstallationViewModel;
+                    this.finishedPage.DataContext = wizardFirstInstallationViewModel;
+
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Create the New Wizard Installation Base");
+                    this.wizardFirstInstallationView = new WizardFirstInstallationView(wizardFirstInstallationViewModel);
+                    this.wizardFirstInstallationView.DataContext = wizardFirstInstallationViewModel;
+                    this.wizardFirstInstallationView.Closed += (sender, e) => wizardFirstInstallationViewModel.Dispose();
+
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  Show Wizard First Installation");
+
+                    // Topmost is set on and then off around Show so the new window opens in front
+                    // without staying above other windows.
+                    this.wizardFirstInstallationView.Topmost = true;
+
+                    // In silent mode the window is shown only when Show is also requested;
+                    // otherwise the wizard is created but stays hidden.
+                    if (ParameterParser.Silent)
+                    {
+                        if (ParameterParser.Show)
+                        {
+                            this.wizardFirstInstallationView.Show();
+                        }
+                    }
+                    else
                     {
                         this.wizardFirstInstallationView.Show();
                     }
-                }
-                else
-                {
-                    this.wizardFirstInstallationView.Show();
-                }
 
-                this.wizardFirstInstallationView.Topmost = false;
-                HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  END");
+                    this.wizardFirstInstallationView.Topmost = false;
+                    HPDIntegratedInstallerLogger.Logger.Debug("NavigationControler:ShowWizardFirstInstallationView --->  END");
+                }
             }
             else
             {
@@ -362,57 +364,59 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Controllers
             {
                 this.ParameterParser = parameterParser;
                 WizardInstallationBase wizardMaintenanceInstallationViewModel = new WizardMaintenanceInstallationVM(discoveryManager);
-                this.welcomePage = new WelcomePage();
-                // The maintenance wizard adds the selection and uninstall pages to the
-                // first-install set.
-                this.maintenanceSelectionPage = new MaintenanceSelectionPage();
-                this.discoveryPrintersPage = new DiscoveryPrintersPage();
-                this.discoveryNotFoundPage = new DiscoveryNotFoundPage();
-                this.componentsToInstallPage = new ComponentsToInstallPage();
-                this.selectConnectionTypePage = new SelectConnectionTypePage();
-                this.selectInstallationTypePage = new SelectInstallationTypePage();
-                this.installingComponentsPage = new InstallingComponentsPage();
-                this.finishedInstallationPage = new FinishedInstallationPage();
-                this.finishedPage = new FinishedPage();
-                // This page is created but gets no DataContext in this method.
-                this.uninstallingComponentsPage = new UninstallingComponentsPage();
-                this.finishedSuccessUninstallationPage = new FinishedSuccessUninstallationPage();
-                this.finishedCompletedUninstallationPage = new FinishedCompletedUninstallationPage();
-
-                wizardMaintenanceInstallationViewModel.InitializeObject(this);
-
-                this.welcomePage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.maintenanceSelectionPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.discoveryPrintersPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.discoveryNotFoundPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.componentsToInstallPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.selectConnectionTypePage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.selectInstallationTypePage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.installingComponentsPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.finishedInstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.finishedPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.finishedSuccessUninstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
-                this.finishedCompletedUninstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
-
-                this.wizardMaintenanceInstallationView = new WizardMaintenanceInstallationView(wizardMaintenanceInstallationViewModel);
-                this.wizardMaintenanceInstallationView.DataContext = wizardMaintenanceInstallationViewModel;
-                this.wizardMaintenanceInstallationView.Closed += (sender, e) => wizardMaintenanceInstallationViewModel.Dispose();
-
-                this.wizardMaintenanceInstallationView.Topmost = true;
-                // In silent mode the window is shown only when Show is also requested.
-                if (ParameterParser.Silent)
                 {
-                    if (ParameterParser.Show)
+                    this.welcomePage = new WelcomePage();
+                    // The maintenance wizard adds the selection and uninstall pages to the
+                    // first-install set.
+                    this.maintenanceSelectionPage = new MaintenanceSelectionPage();
+                    this.discoveryPrintersPage = new DiscoveryPrintersPage();
+                    this.discoveryNotFoundPage = new DiscoveryNotFoundPage();
+                    this.componentsToInstallPage = new ComponentsToInstallPage();
+                    this.selectConnectionTypePage = new SelectConnectionTypePage();
+                    this.selectInstallationTypePage = new SelectInstallationTypePage();
+                    this.installingComponentsPage = new InstallingComponentsPage();
+                    this.finishedInstallationPage = new FinishedInstallationPage();
+                    this.finishedPage = new FinishedPage();
+                    // This page is created but gets no DataContext in this method.
+                    this.uninstallingComponentsPage = new UninstallingComponentsPage();
+                    this.finishedSuccessUninstallationPage = new FinishedSuccessUninstallationPage();
+                    this.finishedCompletedUninstallationPage = new FinishedCompletedUninstallationPage();
+
+                    wizardMaintenanceInstallationViewModel.InitializeObject(this);
+
+                    this.welcomePage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.maintenanceSelectionPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.discoveryPrintersPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.discoveryNotFoundPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.componentsToInstallPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.selectConnectionTypePage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.selectInstallationTypePage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.installingComponentsPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.finishedInstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.finishedPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.finishedSuccessUninstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.finishedCompletedUninstallationPage.DataContext = wizardMaintenanceInstallationViewModel;
+
+                    this.wizardMaintenanceInstallationView = new WizardMaintenanceInstallationView(wizardMaintenanceInstallationViewModel);
+                    this.wizardMaintenanceInstallationView.DataContext = wizardMaintenanceInstallationViewModel;
+                    this.wizardMaintenanceInstallationView.Closed += (sender, e) => wizardMaintenanceInstallationViewModel.Dispose();
+
+                    this.wizardMaintenanceInstallationView.Topmost = true;
+                    // In silent mode the window is shown only when Show is also requested.
+                    if (ParameterParser.Silent)
+                    {
+                        if (ParameterParser.Show)
+                        {
+                            this.wizardMaintenanceInstallationView.Show();
+                        }
+                    }
+                    else
                     {
                         this.wizardMaintenanceInstallationView.Show();
                     }
-                }
-                else
-                {
-                    this.wizardMaintenanceInstallationView.Show();
-                }
 
-                this.wizardMaintenanceInstallationView.Topmost = false;
+                    this.wizardMaintenanceInstallationView.Topmost = false;
+                }
             }
             else
             {
@@ -431,32 +435,33 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Controllers
             {
                 this.ParameterParser = parameterParser;
                 WizardInstallationBase wizardUpgradeInstallationViewModel = new WizardUpgradeInstallationVM(discoveryManager);
-                this.welcomePage = new WelcomePage();
-                this.startUpgradeInstallation = new StartUpgradeInstallation();
-                this.componentsToUpgradePage = new ComponentsToUpgradePage();
-                this.upgradingComponentsPage = new UpgradingComponentsPage();
-                this.finishedUpgradePage = new FinishedUpgradePage();
-
-                wizardUpgradeInstallationViewModel.InitializeObject(this);
-
-                this.welcomePage.DataContext = wizardUpgradeInstallationViewModel;
-                this.startUpgradeInstallation.DataContext = wizardUpgradeInstallationViewModel;
-                this.componentsToUpgradePage.DataContext = wizardUpgradeInstallationViewModel;
-                this.upgradingComponentsPage.DataContext = wizardUpgradeInstallationViewModel;
-                this.finishedUpgradePage.DataContext = wizardUpgradeInstallationViewModel;
-
-                this.wizardUpgradeInstallationView = new WizardUpgradeInstallationView(wizardUpgradeInstallationViewModel);
-                this.wizardUpgradeInstallationView.DataContext = wizardUpgradeInstallationViewModel;
-                this.wizardUpgradeInstallationView.Closed += (sender, e) => wizardUpgradeInstallationViewModel.Dispose();
-
-                this.wizardUpgradeInstallationView.Topmost = true;
-                // In silent mode the window is shown only when Show is also requested.
-                if (!ParameterParser.Silent || ParameterParser.Show)
                 {
-                    this.wizardUpgradeInstallationView.Show();
-                }
+                    this.welcomePage = new WelcomePage();
+                    this.startUpgradeInstallation = new StartUpgradeInstallation();
+                    this.componentsToUpgradePage = new ComponentsToUpgradePage();
+                    this.upgradingComponentsPage = new UpgradingComponentsPage();
+                    this.finishedUpgradePage = new FinishedUpgradePage();
 
-                this.wizardUpgradeInstallationView.Topmost = false;
+                    wizardUpgradeInstallationViewModel.InitializeObject(this);
+
+                    this.welcomePage.DataContext = wizardUpgradeInstallationViewModel;
+                    this.startUpgradeInstallation.DataContext = wizardUpgradeInstallationViewModel;
+                    this.componentsToUpgradePage.DataContext = wizardUpgradeInstallationViewModel;
+                    this.upgradingComponentsPage.DataContext = wizardUpgradeInstallationViewModel;
+                    this.finishedUpgradePage.DataContext = wizardUpgradeInstallationViewModel;
+
+                    this.wizardUpgradeInstallationView = new WizardUpgradeInstallationView(wizardUpgradeInstallationViewModel);
+                    this.wizardUpgradeInstallationView.DataContext = wizardUpgradeInstallationViewModel;
+                    this.wizardUpgradeInstallationView.Closed += (sender, e) => wizardUpgradeInstallationViewModel.Dispose();
+
+                    this.wizardUpgradeInstallationView.Topmost = true;
+                    // In silent mode the window is shown only when Show is also requested.
+                    if (!ParameterParser.Silent || ParameterParser.Show)
+                    {
+                        this.wizardUpgradeInstallationView.Show();
+                    }
+                    this.wizardUpgradeInstallationView.Topmost = false;
+                }
             }
             else
             {

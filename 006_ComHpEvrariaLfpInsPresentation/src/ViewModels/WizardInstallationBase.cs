@@ -125,8 +125,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.ViewModels
         }
 
         /// <summary>
-        /// The controller disposes the view model right after showing its window, while the window
-        /// still runs the wizard; the discovery is stopped by App when the program ends.
+        /// The controller disposes the view model when its window closes; the discovery is stopped
+        /// by App when the program ends.
         /// </summary>
         public void Dispose()
         {
