@@ -50,7 +50,7 @@ namespace HooksService
 
             
             var identityMan = new IdentityManager(logger, kernel32, advapi);
-            var launchMan = new LaunchManager(logger, advapi, userenv, identityMan);
+            var launchMan = new LaunchManager(logger, advapi, userenv, kernel32, identityMan);
             var versionCheck = new ClickVersionChecker(regWrapper, identityMan);
             var installer = new ClickDownloader(logger, launchMan, envWrapper, identityMan);
             var launcher = new ClickLauncher(logger, launchMan);

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
 using HooksService.Model;
 using HooksService.Model.Interfaces;
 using HooksService.Model.Wrappers;
@@ -30,10 +32,15 @@ namespace HooksService.Tests
         }
 
         [Fact]
-        public void CheckClickVersionLooksForTheUsersSessionAndAnswersNotInstalled()
+        public void CheckClickVersionLooksForTheUsersSessionThenForTheMachinesInstall()
         {
             Assert.Equal("OK\t0.0.0.0", ServiceRun.Call("CheckClickVersion", "carol"));
             Assert.Contains("IdentityManager: Trying to get user identity: carol", standIns.Service.Log);
+
+            string key = Directory.CreateDirectory(Path.Combine(standIns.Service.Root, "registry", "LocalMachine",
+                "software", "microsoft", "windows", "currentversion", "uninstall", "hpclick")).FullName;
+            File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"DisplayVersion\" type=\"string\">1.5.0.0</value></values>");
+            Assert.Equal("OK\t1.5.0.0", ServiceRun.Call("CheckClickVersion", "carol"));
         }
 
         [Fact]
@@ -45,10 +52,23 @@ namespace HooksService.Tests
             using (new PelriRix.Tests.SoftwareListServer(Path.Combine(standIns.Root, "software")))
             {
                 Assert.Equal("OK\tok", ServiceRun.Call("InstallLatestClick", "dave||||"));
+
+                // An error answer is not content.
+                using (var client = new HttpClient())
+                {
+                    const string missing = "https://swls.example/files/missing";
+                    Assert.Throws<HttpRequestException>(() => new HttpGetWrapper().GetAsync(client, missing).GetAwaiter().GetResult());
+                    Assert.Throws<HttpRequestException>(() => new HttpGetWrapper().GetAsyncToStream(client, missing, Stream.Null).GetAwaiter().GetResult());
+                }
             }
             string log = standIns.Service.Log;
             Assert.Contains("Running downloader as user at location", log);
             Assert.Contains("Could not get identity for user: dave", log);
+
+            // An object of the list without the keys asked for is passed over.
+            var versions = new SWLSManager(null, new JsonHelper()).GetTargetSoftwareVersions(
+                "[{\"Notes\":\"none\"},{\"Identifier\":\"IXVEVO Click\",\"Version\":\"2.0.0.0\",\"HttpURL\":\"setup\"}]", "IXVEVO Click");
+            Assert.Equal("setup", versions[new Version(2, 0, 0, 0)]);
         }
 
         [Fact]
@@ -60,13 +80,29 @@ namespace HooksService.Tests
 
             Assert.Equal("OK\tok", ServiceRun.Call("LaunchClickWithParam", "-legacy"));
             Assert.Contains("Unfold legacy mode:-legacy", standIns.Service.Log);
+
+            // A user's session (explorer) whose token cannot be opened here
+            string explorer = Path.Combine(standIns.Root, "explorer");
+            File.Copy("/bin/sleep", explorer, true);
+            using (Process session = Process.Start(explorer, "60"))
+            {
+                try
+                {
+                    Assert.Equal("OK\tok", ServiceRun.Call("LaunchClickWithParam", "gina||||"));
+                    Assert.Contains("Could not get identity for user: gina", standIns.Service.Log);
+                }
+                finally
+                {
+                    session.Kill();
+                }
+            }
         }
 
         [Fact]
         public void PreviewStatusNeedsTheUsersSession()
         {
-            Assert.StartsWith("OK\tError:", ServiceRun.Call("GetPreviewStatus", "frank"));
-            Assert.StartsWith("OK\tError:", ServiceRun.Call("SetPreviewStatus", "frank||||true"));
+            Assert.Equal("OK\tfalse", ServiceRun.Call("GetPreviewStatus", "frank"));
+            Assert.Equal("OK\tko", ServiceRun.Call("SetPreviewStatus", "frank||||true"));
             Assert.Contains("SetPreviewStatus called with params: frank||||true", standIns.Service.Log);
             Assert.Contains("IdentityManager: Trying to get user identity: frank", standIns.Service.Log);
         }

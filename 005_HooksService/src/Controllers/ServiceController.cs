@@ -86,48 +86,56 @@ namespace HooksService.Controllers
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add click version endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "CheckSvcVersion", CheckVersionDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add version endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "InstallLatestClick", InstallLatestClickDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add installer endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "LaunchClickWithParam", LaunchClickDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add launcher endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "GetPreviewStatus", GetPreviewStatusDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add GetPreviewStatus endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "SetPreviewStatus", SetPreviewStatusDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add SetPreviewStatus endpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.AddEndpoint(server, "IccSync", IccSyncDelegate);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to add IccSyncendpoint:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             result = netComLibrary.StartServer(server);
             if (result != 0)
             {
                 serviceLog.LogError("Failed to start server:" + result.ToString());
+                netComLibrary.DestroyServer(server);
                 return;
             }
             this.serverId = server;

@@ -24,10 +24,13 @@ namespace HooksService.Model
 
                 using (IWindowsIdentity i = identity.TryGetUserIdentity(user))
                 {
-                    string sid = i.GetSID();
-                    string path = $"HKEY_USERS\\{sid}\\Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\hpclick";
+                    if (null != i)
+                    {
+                        string sid = i.GetSID();
+                        string path = $"HKEY_USERS\\{sid}\\Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\hpclick";
 
-                    version = (string) this.registry.GetValue(path, "DisplayVersion", null);
+                        version = (string) this.registry.GetValue(path, "DisplayVersion", null);
+                    }
                 }
 
                 if (null == version)

@@ -48,7 +48,7 @@ namespace HooksService.Model
             {
                 identity = this.GetIdentityForProcess(userProcesses[0]);
 
-                if (!identity.GetName().Equals(user))
+                if (null != identity && !identity.GetName().Equals(user))
                 {
                     this.logger.LogWarning("IdentityManager: Only one active session found and does not match the requested user name");
                 }
@@ -63,6 +63,7 @@ namespace HooksService.Model
                     {
                         if (testIdentity.GetName().Equals(user))
                         {
+                            identity?.Dispose();
                             identity = testIdentity;
                         }
                         else
@@ -73,6 +74,7 @@ namespace HooksService.Model
                 }
             }
 
+            Array.ForEach(userProcesses, process => process.Dispose());
             return identity;
         }
 
@@ -93,6 +95,7 @@ namespace HooksService.Model
                 identity = this.GetIdentityForProcess(userProcesses[0]);
             }
 
+            Array.ForEach(userProcesses, process => process.Dispose());
             return identity;
         }
 
@@ -105,7 +108,15 @@ namespace HooksService.Model
                 return null;
             }
 
-            return new WindowsIdentityWrapper(userToken);
+            try
+            {
+                return new WindowsIdentityWrapper(userToken);
+            }
+            finally
+            {
+                // WindowsIdentity keeps its own duplicate of the token
+                this.kernel32.CloseHandle(userToken);
+            }
         }
 
         /// <summary>
@@ -154,14 +165,19 @@ namespace HooksService.Model
                 Advapi32.SECURITY_ATTRIBUTES securityAttributes = new Advapi32.SECURITY_ATTRIBUTES();
                 securityAttributes.nLength = Marshal.SizeOf(securityAttributes);
 
-                // get primary token for explorer
-                if (!advapi32.DuplicateTokenEx(tokenHandle, 0xF01FF, ref securityAttributes, (int) Userenv.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
-                    (int) Userenv.TOKEN_TYPE.TokenPrimary, ref primaryToken))
+                try
                 {
-                    throw new Win32Exception(Marshal.GetLastWin32Error(), "DuplicateTokenEx failed");
+                    // get primary token for explorer
+                    if (!advapi32.DuplicateTokenEx(tokenHandle, 0xF01FF, ref securityAttributes, (int) Userenv.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
+                        (int) Userenv.TOKEN_TYPE.TokenPrimary, ref primaryToken))
+                    {
+                        throw new Win32Exception(Marshal.GetLastWin32Error(), "DuplicateTokenEx failed");
+                    }
                 }
-
-                kernel32.CloseHandle(tokenHandle);
+                finally
+                {
+                    kernel32.CloseHandle(tokenHandle);
+                }
             }
             else
             {

@@ -25,7 +25,7 @@ namespace HooksService.Model
             Capture keyCapture = captures.FirstOrDefault(c => c.Value == key);
 
             int keyIndex = Array.IndexOf(captures.ToArray(), keyCapture);
-            return m.Groups[2].Captures[keyIndex].Value.Replace("\"", "").Trim();
+            return keyIndex < 0 ? null : m.Groups[2].Captures[keyIndex].Value.Replace("\"", "").Trim();
         }
     }
 }

@@ -17,13 +17,15 @@ namespace HooksService.Model
         // Dependencies (injected by constructor)
         private readonly IAdvapi32 advapi32;
         private readonly IUserenv userenv;
+        private readonly IKernel32 kernel32;
         private readonly IServiceLogger logger;
         private readonly IIdentityManager identityMan;
 
-        public LaunchManager(IServiceLogger log, IAdvapi32 advapi32ref, IUserenv userenvref, IIdentityManager identityManager)
+        public LaunchManager(IServiceLogger log, IAdvapi32 advapi32ref, IUserenv userenvref, IKernel32 kernel32ref, IIdentityManager identityManager)
         {
             this.advapi32 = advapi32ref;
             this.userenv = userenvref;
+            this.kernel32 = kernel32ref;
             this.logger = log;
             this.identityMan = identityManager;
         }
@@ -44,11 +46,16 @@ namespace HooksService.Model
 
                 if (envBlock != IntPtr.Zero)
                 {
-                    LaunchProcessAsUser(path, null, null, tokenHandle, envBlock, show);
-
-                    if (!this.userenv.DestroyEnvironmentBlock(envBlock))
+                    try
                     {
-                        throw new Win32Exception(Marshal.GetLastWin32Error(), "DestroyEnvironmentBlock failed");
+                        LaunchProcessAsUser(path, null, null, tokenHandle, envBlock, show);
+                    }
+                    finally
+                    {
+                        if (!this.userenv.DestroyEnvironmentBlock(envBlock))
+                        {
+                            throw new Win32Exception(Marshal.GetLastWin32Error(), "DestroyEnvironmentBlock failed");
+                        }
                     }
                 }
             }
@@ -70,11 +77,16 @@ namespace HooksService.Model
 
                 if (envBlock != System.IntPtr.Zero)
                 {
-                    LaunchProcessAsUser(null, commandLine, currentDir, tokenHandle, envBlock, show);
-
-                    if (!this.userenv.DestroyEnvironmentBlock(envBlock))
+                    try
                     {
-                        throw new Win32Exception(Marshal.GetLastWin32Error(), "DestroyEnvironmentBlock failed");
+                        LaunchProcessAsUser(null, commandLine, currentDir, tokenHandle, envBlock, show);
+                    }
+                    finally
+                    {
+                        if (!this.userenv.DestroyEnvironmentBlock(envBlock))
+                        {
+                            throw new Win32Exception(Marshal.GetLastWin32Error(), "DestroyEnvironmentBlock failed");
+                        }
                     }
                 }
             }
@@ -118,6 +130,9 @@ namespace HooksService.Model
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error(), "CreateProcessAsUser failed");
             }
+
+            this.kernel32.CloseHandle(procInfo.hThread);
+            this.kernel32.CloseHandle(procInfo.hProcess);
         }
     }
 }

@@ -23,10 +23,10 @@ namespace HooksService.Model
         public string SetPreviewStatus(string user, string param)
         {
             // params is value true/false
-            string filePath = GetFilePath(user);
             string contents = "{\"PreviewStatus\": " + param + "}";
             try
             {
+                string filePath = GetFilePath(user);
                 this.fileMan.WriteTo(filePath, contents);
                 return "ok";
             }
@@ -40,14 +40,14 @@ namespace HooksService.Model
 
         public string GetPreviewStatus(string user)
         {
-            string filePath = GetFilePath(user);
             try
             {
+                string filePath = GetFilePath(user);
                 string contents = this.fileMan.GetAllText(filePath);
                 var matches = this.jsonHelper.GetJsonMatchCollection(contents);
                 if (null != matches && matches.Count > 0)
                 {
-                    return this.jsonHelper.GetValueFromMatch(matches[0], "PreviewStatus");
+                    return this.jsonHelper.GetValueFromMatch(matches[0], "PreviewStatus") ?? "false";
                 }
             }
             catch (Exception ex)

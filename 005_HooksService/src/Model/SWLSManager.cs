@@ -28,8 +28,10 @@ namespace HooksService.Model
         {
             string url = swlsBase + "?Client=" + client + "&modelname=" + model;
             var task = Task.Run(async () => {
-                HttpClient httpClient = new HttpClient();
-                return await this.httpWrapper.GetAsync(httpClient, url);
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    return await this.httpWrapper.GetAsync(httpClient, url);
+                }
             });
             byte[] response = task.Result;
             return GetStringFromUTF8ByteArray(response);

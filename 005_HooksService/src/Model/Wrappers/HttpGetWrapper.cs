@@ -14,6 +14,7 @@ namespace HooksService.Model.Wrappers
         {
             using (HttpResponseMessage response = await c.GetAsync(uri))
             {
+                response.EnsureSuccessStatusCode();
                 return await response.Content.ReadAsByteArrayAsync();
             }
         }
@@ -22,6 +23,7 @@ namespace HooksService.Model.Wrappers
         {
             using (HttpResponseMessage response = await c.GetAsync(uri))
             {
+                response.EnsureSuccessStatusCode();
                 await response.Content.CopyToAsync(s);
             }
         }
