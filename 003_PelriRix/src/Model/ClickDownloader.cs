@@ -69,9 +69,9 @@ namespace PelriRix.Model
                 string version = GetValueFromMatch(match, "Version");
                 string httpURL = GetValueFromMatch(match, "HttpURL");
                 int newFileSize = int.Parse(GetValueFromMatch(match, "FileSize"));
-                if ( swClickSize <= newFileSize )
+                if ( versions.Keys.All( v => v <= Version.Parse( version ) ) )
                 {
-                    swClickSize = int.Parse(GetValueFromMatch(match, "FileSize"));
+                    swClickSize = newFileSize;
                 }
                 versions[Version.Parse(version)] = httpURL;
             }
@@ -121,7 +121,8 @@ namespace PelriRix.Model
                 }
                 catch ( Exception ex )
                 {
-                    string message = "Download progress fails: " + ex.Message;
+                    this.CurrentStatus = "Download progress fails: " + ex.Message;
+                    this.ResetConfiguration();
                 }
             }
             else
@@ -164,6 +165,8 @@ namespace PelriRix.Model
                             localStream.Close();
                         }
                     }
+                    fSuccess = true;
+                    this.CurrentStatus = "Download complete.";
                 }
                 catch ( WebException wex )
                 {
@@ -171,10 +174,7 @@ namespace PelriRix.Model
                     this.CurrentSizeDownloaded = -1;
                     this.ResetConfiguration();
                 }
-
-                fSuccess = true;
             }
-                this.CurrentStatus = "Download complete.";
 
             return fSuccess;
         }

@@ -41,12 +41,13 @@ namespace PelriRix.Model
 			{
 				if (File.Exists(pathFile))
 				{
-					var isOpen = Process.GetProcessesByName(processName).FirstOrDefault() != null;
+					var running = Process.GetProcessesByName(processName);
+					var isOpen = running.FirstOrDefault() != null;
 					if (isOpen)
 					{
-						foreach (var process in Process.GetProcessesByName(processName))
+						foreach (var process in running)
 						{
-							process.Kill();
+							using (process) process.Kill();
 						}
 					}
 
@@ -83,13 +84,15 @@ namespace PelriRix.Model
 							var process = processes[0];
 							process.EnableRaisingEvents = true;
 							process.Exited += ProcessFinished;
-							process.WaitForExit(ProcessTimeout);
+							status = process.WaitForExit(ProcessTimeout) && internalResult == 0;
 						}
 						else
 						{
 							// Assume that the setup finished.
 							internalResult = 0;
+							status = true;
 						}
+						Array.ForEach(processes, p => p.Dispose());
 					}
 				}
 				else
@@ -114,11 +117,11 @@ namespace PelriRix.Model
 		        LaunchCustomProtocol();
             }
 			
-			if (File.Exists(pathFile))
+			// A failed or still running installer is kept: a running one cannot be deleted.
+			if (status && File.Exists(pathFile))
 			{
 				File.Delete(pathFile);
 				CurrentStatus = ClickInstallerStatus.Installed;
-				status = true;
 			}
 
 			return status;
@@ -164,7 +167,7 @@ namespace PelriRix.Model
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Normal
                 };
-                var p = new Process();
+                using var p = new Process();
                 p.StartInfo = info;
                 p.EnableRaisingEvents = true;
                 p.Start();
@@ -181,6 +184,7 @@ namespace PelriRix.Model
             var filename = Path.Combine(appdata, HPCLICKAPPDATAFOLDER, PREVIEWINFOFILE);
             if (!File.Exists(filename))
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(filename));
                 File.WriteAllText(filename, @"{""PreviewStatus"": true}");
             }
         }
