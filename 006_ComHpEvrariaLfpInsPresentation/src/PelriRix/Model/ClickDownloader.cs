@@ -142,9 +142,9 @@ namespace PelriRix.Model
                         string version = GetValueFromMatch(m, "Version");
                         string httpURL = GetValueFromMatch(m, "HttpURL");
                         int fileSize = int.Parse(GetValueFromMatch(m, "FileSize"));
-                        if (swClickSize <= fileSize)
+                        if (componentsDictionary.Keys.All(v => v <= System.Version.Parse(version)))
                         {
-                            swClickSize = int.Parse(GetValueFromMatch(m, "FileSize"));
+                            swClickSize = fileSize;
                         }
                         componentsDictionary[System.Version.Parse(version)] = httpURL;
                     }
@@ -191,7 +191,8 @@ namespace PelriRix.Model
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = "Download progress fails: " + ex.Message;
+                    this.CurrentStatus = "Download progress fails: " + ex.Message;
+                    this.ResetConfiguration();
                 }
             }
             else
@@ -228,6 +229,8 @@ namespace PelriRix.Model
                             ws.Close();
                         }
                     }
+                    isSucceeded = true;
+                    this.CurrentStatus = "Download complete.";
                 }
                 catch (WebException ex)
                 {  
@@ -235,12 +238,8 @@ namespace PelriRix.Model
                     this.CurrentSizeDownloaded = -1;
                     this.ResetConfiguration();
                 }
-
-                isSucceeded = true;
             }
 
-
-            this.CurrentStatus = "Download complete.";
             return isSucceeded;
         }
 
