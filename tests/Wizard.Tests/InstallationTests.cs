@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Com.Hp.Evraria.Lfp.Ins.Model.AppSettings;
 using Com.Hp.Evraria.Lfp.Ins.Model.development;
 using Com.Hp.Evraria.Lfp.Ins.Model.Enumerators;
 using Com.Hp.Evraria.Lfp.Ins.Presentation.Enumerators;
@@ -19,7 +21,7 @@ namespace Wizard.Tests
 
         private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
 
-        private static readonly string ClickUninstaller = Path.Combine(Sandbox.Folder, "Click", "Uninstall Click.exe");
+        private static readonly string ClickUninstaller = Path.Combine(Sandbox.Folder, "Click", "Uninstall Click.EXE");
 
         public InstallationTests()
         {
@@ -31,8 +33,10 @@ namespace Wizard.Tests
         {
             string[] result = EntryAssemblyDomain.Run(InstallTheDriverOfAPrinter);
 
-            // The app followed the driver, and its protocol, registered at the wait's last check, was launched.
+            // The app followed the driver, and its protocol, registered at the wait's last check, was launched;
+            // its preview status was written although the app made no folder of its own.
             Assert.Equal(new[] { "LFPSA,Machan", "Success", "ProcessReadyCompleted", "True", "ProcessReadyCompleted", "True" }, result);
+            Assert.True(File.Exists(Path.Combine(Sandbox.Folder, ".config", "hpclick", "previewinfo.json")));
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "psa.inf")));
             Assert.True(File.Exists(Path.Combine(Sandbox.PrintSystem, "driverstore", "service.inf")));
             Assert.Equal("DesignJet T850 PSA", File.ReadAllText(Path.Combine(Sandbox.PrintSystem, "queues", "DesignJet T850", "driver")));
@@ -41,7 +45,8 @@ namespace Wizard.Tests
                 Assert.Equal("127.0.0.1", queue.GetValue("Installed Queue Address"));
             }
 
-            // The app's uninstall command, a plain path with no special folder, is registered as it is.
+            // The app's uninstall command, a plain path with no special folder (with a space and an upper-case
+            // extension), is registered as it is.
             using (var click = Registry.LocalMachine.OpenSubKey(Uninstall + @"\{C1}"))
             {
                 Assert.Equal(ClickUninstaller + " /S", click.GetValue("QuietUninstallString"));
@@ -61,6 +66,25 @@ namespace Wizard.Tests
             Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
             Assert.Empty(InstallationComponents.Installed(manager));
             Assert.Null(Registry.LocalMachine.OpenSubKey(Product + @"\Queues Installed\DesignJet T850"));
+        }
+
+        [Fact]
+        public void AComponentThatFailsMakesTheInstallationAndTheUninstallationFail()
+        {
+            // A driver whose package is missing.
+            string[] result = EntryAssemblyDomain.Run(() =>
+            {
+                Sandbox.Use();
+                var driver = InstallationComponents.ForPrinter("IXVEVO DesignJet T850 Printer", "127.0.0.1", new InstallationManager())[0];
+                driver.FilePath = @"Drivers\missing.inf";
+                EntryAssemblyDomain.Keep(new InstallationManager().StartInstallation(new[] { driver }, HPDesignjetTypeOfInstallation.FirstInstallation, false));
+            });
+            Assert.Equal(new[] { "InstallingError" }, result);
+
+            // An app whose uninstaller ends with an error.
+            var app = new InstallAppConfigurationVM { UninstallString = Sandbox.Script(Path.Combine(Sandbox.Folder, "Failing", "Uninstall.exe"), "exit 1") };
+            Assert.Equal(HPDIIProcessError.UninstallingError, new InstallationManager().StartUninstallation(new[] { app }));
+            Assert.True(app.IsFailed);
         }
 
         [Fact]
@@ -90,7 +114,9 @@ namespace Wizard.Tests
             const string Driver = @"SYSTEM\CurrentControlSet\Control\Print\Environments\Windows x64\Drivers\Version-3\DesignJet T850 PSA";
             try
             {
-                // A queue of the configured driver and the Click app, both older than configured.
+                // A queue of the configured driver and the Click app, both older than configured, with a printer
+                // that supports another operating system only listed first.
+                ConfigManager.ConfigData.SKUConfigurationList.Insert(0, new SKUConfigurationData { SkuName = "T1100", SkuOSList = new List<SkuOS> { new SkuOS { OS_Name = "Win7" } } });
                 Set(Printers + @"\Plotter", "Printer Driver", "DesignJet T850 PSA");
                 Set(Driver, "DriverVersion", "24.0.0.0");
                 Set(Uninstall + @"\{C1}", "DisplayName", "Click");
@@ -108,6 +134,7 @@ namespace Wizard.Tests
             }
             finally
             {
+                ConfigManager.ConfigData.SKUConfigurationList.RemoveAt(0);
                 Registry.LocalMachine.DeleteSubKeyTree(Printers, false);
                 Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
                 Registry.LocalMachine.DeleteSubKeyTree(Driver, false);
@@ -177,7 +204,7 @@ namespace Wizard.Tests
             InstallConfigurationBase app = components[1];
             Sandbox.Inf(driver.FilePath, "[Models]\n\"DesignJet T850 PSA\" = PSA\n");
             Sandbox.Inf(driver.ExtensionFilePath);
-            app.FilePath = Sandbox.Script(Path.Combine(Sandbox.Folder, "Click", "ClickSetup.exe"), "mkdir -p \"$XDG_CONFIG_HOME/hpclick\"");
+            app.FilePath = Sandbox.Script(Path.Combine(Sandbox.Folder, "Click", "ClickSetup.exe"), "true");
             app.WaitForExit = false;
             app.UninstallCommand = Sandbox.Script(ClickUninstaller, "echo \"$@\" > \"$0.ran\"") + " /S";
             Set(Uninstall + @"\{C1}", "DisplayName", "Click");

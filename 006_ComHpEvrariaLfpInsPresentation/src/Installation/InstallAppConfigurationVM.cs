@@ -175,10 +175,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     }
                     else
                     {
-                        // The split is a regular expression, so the dot matches any character; the
-                        // quoting fix applies only when exactly one match splits the string into
-                        // two parts.
-                        var paths = Regex.Split(this.UninstallString, ".exe");
+                        // The string is split after its ".exe", in any case; the quoting fix applies
+                        // only when exactly one ".exe" splits the string into two parts.
+                        var paths = Regex.Split(this.UninstallString, @"(?<=\.exe)", RegexOptions.IgnoreCase);
 
                         //  cover the case of UninstallString in case of .exe has path with spaces.  EX: "C:\Program Files\HP\HP Large Format Software\MyScan\Uninst.exe"" /u
                         if (paths.Length == 2)
@@ -186,12 +185,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             // Wraps the executable path in quotes unless it already begins with
                             // one, so cmd.exe does not break a path containing spaces at the first
                             // space.
-                            silenceUninstallString = paths[0].StartsWith("\"", StringComparison.OrdinalIgnoreCase) ? paths[0] + ".exe" + paths[1] : "\"" + paths[0] + ".exe\"" + paths[1];
+                            silenceUninstallString = paths[0].StartsWith("\"", StringComparison.OrdinalIgnoreCase) ? paths[0] + paths[1] : "\"" + paths[0] + "\"" + paths[1];
                         }
                     }
                 }
 
-                // The uninstaller runs to its end before the method reports.
+                // The uninstaller runs to its end before the method reports its exit code, where a
+                // restart required or initiated counts as success, as for an installer.
+                CommandResultCode exitCode;
                 using (Process uninstall = new Process())
                 {
                     uninstall.StartInfo.FileName = "cmd.exe";
@@ -203,11 +204,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     uninstall.StartInfo.Verb = "runas";
                     uninstall.Start();
                     uninstall.WaitForExit();
+                    exitCode = (CommandResultCode)uninstall.ExitCode;
                 }
 
                 Thread.Sleep(3000);
 
-                resultProcess = HPDIIProcessError.Success;
+                resultProcess = exitCode == CommandResultCode.Success || exitCode == CommandResultCode.RestartRequired || exitCode == CommandResultCode.RestartInitiated ? HPDIIProcessError.Success : HPDIIProcessError.Error;
 
                 HPDIntegratedInstallerLogger.Logger.Info("InstallAppConfigurationVM:StartAppUninstallation() ---> End uninstall App process.");
             }
@@ -310,16 +312,16 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                             if (processList.Length != 0)
                             {
-                                Process process = processList[0];
+                                using (Process process = processList[0])
+                                {
+                                    HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {process.ProcessName} found in retry {retry} (ID = {process.Id})");
 
-                                HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {process.ProcessName} found in retry {retry} (ID = {process.Id})");
-
-                                process.EnableRaisingEvents = true;
-                                // The result arrives through the Exited handler; if the found
-                                // process outlives the timeout, internalResult keeps its previous
-                                // value.
-                                process.Exited += new EventHandler(this.ProcessFinished);
-                                process.WaitForExit(ProcessTimeout);
+                                    // Raising events keeps the process handle, so the exit code can
+                                    // still be read once the found process has exited; a process
+                                    // that outlives the timeout is an error.
+                                    process.EnableRaisingEvents = true;
+                                    this.internalResult = process.WaitForExit(ProcessTimeout) ? (CommandResultCode)process.ExitCode : CommandResultCode.InternalError;
+                                }
                             }
                             else
                             {
@@ -404,19 +406,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             HPDIntegratedInstallerLogger.Logger.Info("InstallAppConfigurationVM:LaunchAppProcess() ---> END");
 
             return resultProcess;
-        }
-
-        /// <summary>
-        /// Runs on a thread-pool thread when the watched process exits and records its exit code as
-        /// the result.
-        /// </summary>
-        private void ProcessFinished(object sender, EventArgs e)
-        {
-            Process p = sender as Process;
-            if (p != null)
-            {
-                this.internalResult = (CommandResultCode)p.ExitCode;
-            }
         }
     }
 

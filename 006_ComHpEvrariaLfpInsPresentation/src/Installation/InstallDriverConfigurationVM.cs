@@ -253,12 +253,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUninstallation() ---> Start uninstall drivers process.");
       var queueManager = new PrinterQueueManager();
       string keyPath = "SYSTEM\\CurrentControlSet\\Control\\Print\\Printers";
+      RegistryKey keyOfPrinters = null;
 
       try
       {
         if (!string.IsNullOrEmpty(keyPath))
         {
-          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
+          keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
           foreach (var subKey in keyOfPrinters.GetSubKeyNames())
           {
@@ -349,9 +350,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             }
           }
 
-          // keyOfPrinters is closed only on the success path. If an exception is thrown, the catch
-          // blocks leave it open.
-          keyOfPrinters.Close();
           HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUninstallation()  ---> END");
         }
         else
@@ -375,6 +373,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUninstallation() ---> Error in the software uninstallation process.");
         HPDIntegratedInstallerLogger.Logger.Error(exc.Message);
       }
+      finally
+      {
+        keyOfPrinters?.Close();
+      }
 
       return result;
     }
@@ -391,12 +393,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUpgrade() ---> Start uninstall drivers process.");
       var queueManager = new PrinterQueueManager();
       string keyPath = "SYSTEM\\CurrentControlSet\\Control\\Print\\Printers";
+      RegistryKey keyOfPrinters = null;
 
       try
       {
         if (!string.IsNullOrEmpty(keyPath))
         {
-          var keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
+          keyOfPrinters = HPDesignjetModifyRegistry.GetKeyRegister(keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
           var driversUpgraded = new List<string>();
           foreach (var subKey in keyOfPrinters.GetSubKeyNames())
@@ -440,7 +443,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
           }
           driversUpgraded.Clear();
 
-          keyOfPrinters.Close();
           HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUpgrade()  ---> END");
         }
         else
@@ -463,6 +465,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         HPDIntegratedInstallerLogger.Logger.Error("InstallDriverConfigurationVM:StartDriversUpgrade() ---> Error in the software upgrade process.");
         HPDIntegratedInstallerLogger.Logger.Error(exc.Message);
+      }
+      finally
+      {
+        keyOfPrinters?.Close();
       }
 
       return result;

@@ -61,8 +61,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             else
             {
                 // The download runs on a separate thread while the loop below proceeds, so an app
-                // may still be downloading when its turn comes; the wait loop below is what keeps
-                // the two in step.
+                // may still be downloading when its turn comes; the apps are marked in progress
+                // before the thread starts, and the wait loops below keep the two in step.
+                foreach (var app in componentsToInstall.Where(x => x.IsApp))
+                {
+                    app.IsDownloadInProgress = true;
+                }
+
                 Task.Run(() => this.StartDownload(componentsToInstall));
 
                 foreach (var elementToInstall in componentsToInstall)
@@ -123,6 +128,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                     if (installationState != HPDIIProcessError.Success)
                                     {
                                         HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartInstallation() ---> The installation of component has failed.");
+                                        processError = HPDIIProcessError.InstallingError;
                                     }
                                 }
                             }
@@ -158,9 +164,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             break;
 
                         case Enumerators.HPDesignjetTypeOfInstallation.MaintenanceInstallation:
-                            // A maintenance installation does not wait for downloads and does not
-                            // require a driver first, so it installs each component in the order
-                            // given.
+                            // A maintenance installation does not require a driver first, so it
+                            // installs each component in the order given, an app once its download
+                            // has ended.
+                            for (int retries = 0; elementToInstall.IsDownloadInProgress && !elementToInstall.IsCancelled && !elementToInstall.IsFailed && retries < 200; retries++)
+                            {
+                                Thread.Sleep(3000);
+                            }
+
                             installationState = elementToInstall.RunInstall(isUsbPrinter);
 
                             if (installationState == HPDIIProcessError.Success)
@@ -174,6 +185,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                     RegisterAppUninstallCommand((InstallConfigurationBase)elementToInstall);
                                     RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToInstall);
                                 }
+                            }
+                            else
+                            {
+                                processError = HPDIIProcessError.InstallingError;
                             }
 
                             break;
@@ -189,8 +204,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// <summary>
         /// Only app components are downloaded. A new downloader is built for each app, and _model
         /// keeps only the last one. An app is marked in progress before its download starts so that
-        /// StartInstallation waits for it; on failure IsDownloadInProgress stays true and IsFailed
-        /// is what ends that wait.
+        /// StartInstallation waits for it (StartInstallation marks its apps before it calls this);
+        /// on failure IsDownloadInProgress stays true and IsFailed is what ends that wait.
         /// </summary>
         public void StartDownload(ICollection<InstallConfigurationBase> componentsToInstall)
         {
@@ -298,7 +313,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         public HPDIIProcessError StartUninstallation(ICollection<InstallConfigurationBase> componentsToUninstall)
         {
             HPDIIProcessError processError = HPDIIProcessError.Success;
-            bool cancelledByUserInUninstall = false;
+            bool failedInUninstall = false;
 
             HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartUninstallation() ---> Start components to uninstall process.");
 
@@ -312,16 +327,15 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 try
                 {
                     // processError ends up holding only the result of the last component, while a
-                    // user cancel on any component is remembered separately in
-                    // cancelledByUserInUninstall.
+                    // failure or cancel of any component is remembered in failedInUninstall.
                     foreach (var elementToUninstall in componentsToUninstall)
                     {
                         elementToUninstall.InstallationProcessStatusChanged += this.OnInstallationProcessStatus;
                         processError = elementToUninstall.RunUninstall();
 
-                        if (processError == HPDIIProcessError.CancelledByUser)
+                        if (processError != HPDIIProcessError.Success)
                         {
-                            cancelledByUserInUninstall = true;
+                            failedInUninstall = true;
                         }
                     }
 
@@ -329,7 +343,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                     // runs after every component has uninstalled and cleaned up its own entries.
                     DeleteInstallerRegisterkeys();
 
-                    if (processError == HPDIIProcessError.Success && !cancelledByUserInUninstall)
+                    if (processError == HPDIIProcessError.Success && !failedInUninstall)
                     {
                         HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:StartUninstallation() ---> Uninstalling process has finished successfully.");
                         processError = HPDIIProcessError.Success;
@@ -343,7 +357,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 catch (Exception ex)
                 {
                     HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:StartUninstallation() ---> Unistalling process has failed. Exception: " + ex.Message);
-                    processError = HPDIIProcessError.CancelledByUser;
+                    processError = HPDIIProcessError.UninstallingError;
                 }
             }
 
@@ -372,8 +386,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             else
             {
                 // The product key and installer values are written once, on the first successful
-                // upgrade; components whose upgrade fails do not trigger it. The method returns
-                // Success even when some upgrades fail.
+                // upgrade; components whose upgrade fails do not trigger it, and make the result an
+                // error.
                 foreach (var elementToUpgrade in componentsToUpgrade)
                 {
                     elementToUpgrade.InstallationProcessStatusChanged += this.OnInstallationProcessStatus;
@@ -388,6 +402,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                         RegisterAppUninstallCommand((InstallConfigurationBase)elementToUpgrade);
                         RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToUpgrade);
+                    }
+                    else
+                    {
+                        processError = HPDIIProcessError.InstallingError;
                     }
                 }
             }
@@ -577,7 +595,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         if (string.IsNullOrEmpty(driverId))
                         {
                             refSupportedDriver = sku.SkuOSList.FirstOrDefault((x) => string.Equals(x.OS_Name, OsName, StringComparison.OrdinalIgnoreCase))
-                            .RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(driverSupported.DriverName, StringComparison.OrdinalIgnoreCase));
+                            ?.RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(driverSupported.DriverName, StringComparison.OrdinalIgnoreCase));
 
                             if (refSupportedDriver != null)
                             {
@@ -1039,12 +1057,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// </summary>
         public static void RegistryCleaner(string keyPath)
         {
+            RegistryKey registryKey = null;
             try
             {
                 if (!string.IsNullOrEmpty(keyPath))
                 {
                     string keySearch = "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\" + ConfigManager.ConfigData.Product + "\\" + keyPath;
-                    RegistryKey registryKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
+                    registryKey = HPDesignjetModifyRegistry.GetKeyRegister(keySearch, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine);
 
                     if (registryKey != null)
                     {
@@ -1062,7 +1081,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                                 string regKeyFullPath = keySearch + "\\" + key;
                                 string regKeyValue = string.Empty;
 
-                                if (HPDesignjetModifyRegistry.GetKeyRegister(regKeyFullPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) != null)
+                                if (HPDesignjetModifyRegistry.ExistKeyRegister(regKeyFullPath, RegistryView.Default, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                                 {
                                     switch (keyPath)
                                     {
@@ -1097,8 +1116,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             }
                         }
 
-                        registryKey.Close();
-
                         HPDIntegratedInstallerLogger.Logger.Info("InstallationManager:RegisterUpdater() ---> END");
                     }
                 }
@@ -1111,6 +1128,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             {
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:RegisterUpdater() ---> An exception occurred while removing the key.");
                 HPDIntegratedInstallerLogger.Logger.Error(ex.Message);
+            }
+            finally
+            {
+                registryKey?.Close();
             }
         }
 
@@ -1174,13 +1195,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
         /// <summary>
         /// The file is written only when it does not exist yet, so an existing preview status is
-        /// kept. This throws when the hpclick folder does not exist.
+        /// kept. The hpclick folder is created when the app has not created it yet.
         /// </summary>
         private void DoPreviewStatusCheck()
         {
             string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), HPCLICKAPPDATAFOLDER, PREVIEWINFOFILE);
             if (!File.Exists(path))
             {
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
                 File.WriteAllText(path, "{\"PreviewStatus\": true}");
             }
         }
