@@ -10,12 +10,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Wrappers
         public async Task<byte[]> GetAsync(HttpClient c, string uri)
         {
             using var response = await c.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsByteArrayAsync();
         }
 
         public async Task GetAsyncToStream(HttpClient c, string uri, Stream s)
         {
             using var response = await c.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
             await response.Content.CopyToAsync(s);
         }
     }
