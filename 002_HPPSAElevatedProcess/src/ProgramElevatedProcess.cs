@@ -212,10 +212,8 @@ namespace HPPSAElevatedProcess
 
                             ManagementClass adminClass = new ManagementClass(adminTrusteePath);
                             ManagementClass trusteeClass = new ManagementClass(adminProfilePath);
-                            ManagementObject aceClass = adminClass.CreateInstance();
-                            ManagementObject newAce = (ManagementObject)aceClass;
-                            ManagementObject trusteeClassInstance = trusteeClass.CreateInstance();
-                            ManagementObject trustee = (ManagementObject)trusteeClassInstance;
+                            ManagementObject newAce = adminClass.CreateInstance();
+                            ManagementObject trustee = trusteeClass.CreateInstance();
 
                             trustee["Name"] = adminGroup;
                             // The group name is translated to its SID, so the ACE is bound to the
