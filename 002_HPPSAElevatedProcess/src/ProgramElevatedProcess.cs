@@ -207,12 +207,12 @@ namespace HPPSAElevatedProcess
                             // current access is extended rather than replaced.
                             List<ManagementBaseObject> dacl = new List<ManagementBaseObject>((ManagementBaseObject[])descriptor["DACL"]);
 
-                            ManagementPath adminTrusteePath = new ManagementPath("Win32_ACE");
-                            ManagementPath adminProfilePath = new ManagementPath("Win32_Trustee");
+                            ManagementPath acePath = new ManagementPath("Win32_ACE");
+                            ManagementPath trusteePath = new ManagementPath("Win32_Trustee");
 
-                            ManagementClass adminClass = new ManagementClass(adminTrusteePath);
-                            ManagementClass trusteeClass = new ManagementClass(adminProfilePath);
-                            ManagementObject newAce = adminClass.CreateInstance();
+                            ManagementClass aceClass = new ManagementClass(acePath);
+                            ManagementClass trusteeClass = new ManagementClass(trusteePath);
+                            ManagementObject newAce = aceClass.CreateInstance();
                             ManagementObject trustee = trusteeClass.CreateInstance();
 
                             trustee["Name"] = adminGroup;
