@@ -327,8 +327,7 @@ namespace HPPSAElevatedProcess
             // doubled to stay inside the literal. Example: C:\a'b.inf becomes 'C:\a''b.inf'. The
             // path is unescaped first because Uri.AbsolutePath keeps percent-encoding, e.g. %20
             // for a space.
-            var pnputilCommand = CheckPathPnputil() + @" '" + Uri.UnescapeDataString(pathInf).Replace("'", "''") + @"'" + @" /install";
-            return pnputilCommand;
+            return CheckPathPnputil() + @" '" + Uri.UnescapeDataString(pathInf).Replace("'", "''") + @"'" + @" /install";
         }
 
         private static string CheckPathPnputil()
