@@ -428,7 +428,7 @@ namespace HPPSAElevatedProcess
 
         private static void RegisterInstaller()
         {
-            string hpAppDriverRegisterBasePathPSA = "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\IXVEVO DesignJet and PageWide XL\\";
+            string hpAppDriverRegisterPathPSA = "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products\\IXVEVO DesignJet and PageWide XL\\";
             // The product key is created first so the entries below have a parent key. A failure
             // here is only logged and the entry writes are still attempted.
             if (HPDesignjetModifyRegistry.CreateKeyRegister("IXVEVO DesignJet and PageWide XL", "SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products", HPDesignjetTypeOfRegistryBase.LocalMachine_HKLAM_64))
@@ -445,7 +445,6 @@ namespace HPPSAElevatedProcess
                     + "\\IXVEVO DesignJet and PageWide XL\\"
                     + " in key Path: SOFTWARE\\IXVEVO\\IXVEVO Large Format Installer\\Products");
             }
-            string hpAppDriverRegisterPathPSA = hpAppDriverRegisterBasePathPSA;
             if (HPDesignjetModifyRegistry.CreateRegisterEntry("Installer Name", "IXVEVO Driver and Software Installer for DesignJet and PageWide XL printers", hpAppDriverRegisterPathPSA, HPDesignjetTypeOfRegistryBase.LocalMachine_HKLAM_64, RegistryValueKind.Unknown))
             {
                 HPDIntegratedInstallerLogger.Logger.Info("WizardInstallationBase:RegisterInstaller() ---> Entry Installer Name in " + hpAppDriverRegisterPathPSA + " --> Created Sucessfully");
