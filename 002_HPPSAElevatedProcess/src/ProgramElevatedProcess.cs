@@ -34,28 +34,28 @@ namespace HPPSAElevatedProcess
             // Arguments are logged above before log4net is configured from the application config
             // file.
             XmlConfigurator.Configure(new System.IO.FileInfo(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
-            var commandLineAutomaticToUse = ParseCommand(notSanitizeArgs);
+            var arguments = ParseCommand(notSanitizeArgs);
             // An empty argument list is only logged; the install steps then exit on their missing
             // keys.
-            if (commandLineAutomaticToUse.Count == 0)
+            if (arguments.Count == 0)
             {
                 HPDIntegratedInstallerLogger.Logger.Error("ProgramElevatedProcess.Main() --> No parameters provided.");
             }
 
-            foreach (var keyValue in commandLineAutomaticToUse)
+            foreach (var keyValue in arguments)
                 HPDIntegratedInstallerLogger.Logger.Info("ProgramElevatedProcess.Main() --> Command dictionary.\tKey: " + keyValue.Key + ".\tvalue: " + keyValue.Value);
 
             // The order matters: both driver packages must be present before the queue is created,
             // and each install step ends the process if its key is missing or its command fails,
             // so later steps never run after a failed install.
-            InstallPsaInf(commandLineAutomaticToUse);
-            InstallServiceInf(commandLineAutomaticToUse);
+            InstallPsaInf(arguments);
+            InstallServiceInf(arguments);
 
-            CreateIppQueue(commandLineAutomaticToUse);
+            CreateIppQueue(arguments);
 
-            RegisterDriversInstalled(commandLineAutomaticToUse);
+            RegisterDriversInstalled(arguments);
 
-            EnableIPPOverUSB(commandLineAutomaticToUse);
+            EnableIPPOverUSB(arguments);
 
             RegisterInstaller();
 
