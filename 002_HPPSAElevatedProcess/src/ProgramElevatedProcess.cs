@@ -113,13 +113,13 @@ namespace HPPSAElevatedProcess
         {
             if (dic.ContainsKey("-ip"))
             {
-                var auxAddressToCheck = "";
-                if (ValidatorHelper.ValidateIPOrHostName(dic["-ip"], out auxAddressToCheck))
+                var address = "";
+                if (ValidatorHelper.ValidateIPOrHostName(dic["-ip"], out address))
                 {
                     // The existing port for this address is checked before the IPP port is added;
                     // failing to add the port ends the process with -1.
-                    prmng.checkWSDPortAndModifyToTCP(auxAddressToCheck);
-                    if (prmng.AddIPPPort(auxAddressToCheck) == false)
+                    prmng.checkWSDPortAndModifyToTCP(address);
+                    if (prmng.AddIPPPort(address) == false)
                         Environment.Exit(-1);
 
                     if (dic.ContainsKey("-dns"))
@@ -138,12 +138,12 @@ namespace HPPSAElevatedProcess
                         if (ValidatorHelper.ValidateDnsName(dnsName, skus))
                         {
                             LocalPrintServer localPrintServer = new LocalPrintServer();
-                            prmng.getIfPrinterIsInstalledWithIp(auxAddressToCheck, localPrintServer);
+                            prmng.getIfPrinterIsInstalledWithIp(address, localPrintServer);
                             // The queue is located by the host's DNS name, cut to its first label,
                             // e.g. plotter1.example.local gives plotter1. An empty string is
                             // returned when name resolution fails, and the permission and rename
                             // steps then act on that empty name.
-                            var resultDnsSdName = ObtainDnsNameByIpp(auxAddressToCheck, prmng);
+                            var resultDnsSdName = ObtainDnsNameByIpp(address, prmng);
                             // Permissions are granted to the Administrators group, named in the
                             // system language, before the rename, while the queue still carries
                             // the name found through DNS.
