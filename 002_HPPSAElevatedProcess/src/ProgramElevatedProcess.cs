@@ -21,7 +21,7 @@ namespace HPPSAElevatedProcess
     internal class ProgramElevatedProcess
     {
 
-        private static PrinterQueueManager prmng = new PrinterQueueManager();
+        private static PrinterQueueManager queueManager = new PrinterQueueManager();
 
         static void Main(string[] notSanitizeArgs)
         {
@@ -79,11 +79,11 @@ namespace HPPSAElevatedProcess
                 }
 
                 // The spooler is restarted so the new USB monitor setting takes effect.
-                prmng.RestartSpooler();
+                queueManager.RestartSpooler();
             }
         }
 
-        public static string ObtainDnsNameByIpp(string address, PrinterQueueManager prmng)
+        public static string ObtainDnsNameByIpp(string address, PrinterQueueManager queueManager)
         {
             Uri uri = new Uri("ipp://" + address);
             var client = new SharpIpp.SharpIppClient();
@@ -118,8 +118,8 @@ namespace HPPSAElevatedProcess
                 {
                     // The existing port for this address is checked before the IPP port is added;
                     // failing to add the port ends the process with -1.
-                    prmng.checkWSDPortAndModifyToTCP(address);
-                    if (prmng.AddIPPPort(address) == false)
+                    queueManager.checkWSDPortAndModifyToTCP(address);
+                    if (queueManager.AddIPPPort(address) == false)
                         Environment.Exit(-1);
 
                     if (dic.ContainsKey("-dns"))
@@ -138,17 +138,17 @@ namespace HPPSAElevatedProcess
                         if (ValidatorHelper.ValidateDnsName(dnsName, skus))
                         {
                             LocalPrintServer localPrintServer = new LocalPrintServer();
-                            prmng.getIfPrinterIsInstalledWithIp(address, localPrintServer);
+                            queueManager.getIfPrinterIsInstalledWithIp(address, localPrintServer);
                             // The queue is located by the host's DNS name, cut to its first label,
                             // e.g. plotter1.example.local gives plotter1. An empty string is
                             // returned when name resolution fails, and the permission and rename
                             // steps then act on that empty name.
-                            var resultDnsSdName = ObtainDnsNameByIpp(address, prmng);
+                            var resultDnsSdName = ObtainDnsNameByIpp(address, queueManager);
                             // Permissions are granted to the Administrators group, named in the
                             // system language, before the rename, while the queue still carries
                             // the name found through DNS.
                             SetPrinterPermissions(resultDnsSdName, new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null).Translate(typeof(NTAccount)).Value);
-                            prmng.RenamePrinterQueue(resultDnsSdName, dnsName);
+                            queueManager.RenamePrinterQueue(resultDnsSdName, dnsName);
                         }
                     }
                 }
