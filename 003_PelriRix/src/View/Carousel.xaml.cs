@@ -45,7 +45,7 @@ namespace PelriRix.View
             Step2Image.Source = stepTwo;
         }
 
-        private void MediaElement_OnMediaEnded( object sender, RoutedEventArgs e )
+        private void ShowOtherStep( object sender, RoutedEventArgs e )
         {
             if( sender is Image )
             {
@@ -69,12 +69,12 @@ namespace PelriRix.View
 
         private void PreviousButton_OnClick( object sender, RoutedEventArgs e )
         {
-            MediaElement_OnMediaEnded( Step2Image, null ); // set as null because its not use
+            ShowOtherStep( Step2Image, null ); // set as null because its not use
         }
 
         private void NextButton_OnClick( object sender, RoutedEventArgs e )
         {
-            MediaElement_OnMediaEnded( Step1Image, null );
+            ShowOtherStep( Step1Image, null );
         }
     }
 }
