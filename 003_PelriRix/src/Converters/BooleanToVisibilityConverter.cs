@@ -16,8 +16,7 @@ namespace PelriRix.Converters
 
 			if (targetType == typeof(Visibility))
 			{
-				var retVal = (bool)value ? Visibility.Visible : Visibility.Collapsed;
-				return retVal;
+				return (bool)value ? Visibility.Visible : Visibility.Collapsed;
 			}
 			else
 				throw new InvalidCastException("Conversion target types is Visibility.");

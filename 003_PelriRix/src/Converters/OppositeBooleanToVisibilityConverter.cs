@@ -16,8 +16,7 @@ namespace PelriRix.Converters
 
 			if (targetType == typeof(Visibility))
 			{
-				var retVal = (bool)value ? Visibility.Collapsed : Visibility.Visible;
-				return retVal;
+				return (bool)value ? Visibility.Collapsed : Visibility.Visible;
 			}
 			else
 				throw new InvalidCastException("Conversion target types is Visibility.");

@@ -18,9 +18,6 @@ namespace PelriRix.View
         {
             InitializeComponent();
 
-            string executablePath = Assembly.GetExecutingAssembly().Location;
-            string? executableDirectoryPath = Path.GetDirectoryName(executablePath);
-            
             BitmapImage stepOne;
             using( MemoryStream memory = new( PelriRix.Properties.Resources.ImageStepOne ) )
             {
