@@ -19,7 +19,7 @@ namespace PelriRix.Model
         private readonly HttpClient httpClient;
 
         private Uri? url = null;
-        private string fileStreamString = null;
+        private string downloadedFileName = null;
         private int swClickSize = 0;
 
         private readonly string swlsBase = "https://swls.example/ediags/solutions/software/v4";
@@ -81,11 +81,11 @@ namespace PelriRix.Model
             {
                 Version latestVersion = versions.Max( x => x.Key ) ?? versions.Keys.First();
                 this.url = new Uri( versions[latestVersion] );
-                fileStreamString = $"HPClick-Setup-{latestVersion}.exe";
+                downloadedFileName = $"HPClick-Setup-{latestVersion}.exe";
             }
 
             // Download file
-            isSuccess = Download(downloadPath + @"\" + fileStreamString);
+            isSuccess = Download(downloadPath + @"\" + downloadedFileName);
 
             return isSuccess;
         }
@@ -225,7 +225,7 @@ namespace PelriRix.Model
 
         public string GetDownloadedFileName()
         {
-            return fileStreamString;
+            return downloadedFileName;
         }
     }
 }
