@@ -17,8 +17,8 @@ public partial class App : Application
         Activated += (o, eArgs) =>
         {
             if (evaluated) return;
-            var c = (ICustomWindow)MainWindow;
-            c.SetIsDontShowAgain(e.Args.Contains("-DontShowAgain"));
+            var window = (ICustomWindow)MainWindow;
+            window.SetIsDontShowAgain(e.Args.Contains("-DontShowAgain"));
             evaluated = true;
         };
     }
