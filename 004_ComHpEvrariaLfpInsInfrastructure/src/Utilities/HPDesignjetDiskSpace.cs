@@ -50,10 +50,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Infrastructure.Utilities
             // The path needs a drive letter or root; the drive is then reopened by its root name,
             // and a path with no valid drive throws here.
             DriveInfo folderDriveRoot = new DriveInfo(path);
-            DriveInfo desconfigDrive = new DriveInfo(folderDriveRoot.Name);
+            DriveInfo folderDrive = new DriveInfo(folderDriveRoot.Name);
 
-            this.FreeSpace = desconfigDrive.AvailableFreeSpace;
-            this.TotalSize = desconfigDrive.TotalSize;
+            this.FreeSpace = folderDrive.AvailableFreeSpace;
+            this.TotalSize = folderDrive.TotalSize;
         }
 
         /// <summary>
