@@ -30,7 +30,7 @@ namespace NetComLibrary
         public static extern uint CreateServer(ushort port);
 
         [DllImport(DllName, EntryPoint = "AddEndpointManaged", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int AddEndpoint(uint port, string name, EndpointDelegate callback);
+        public static extern int AddEndpoint(uint id, string name, EndpointDelegate callback);
 
         [DllImport(DllName, EntryPoint = "StartServer", CallingConvention = CallingConvention.Cdecl)]
         public static extern NetComError StartServer(uint id);
@@ -42,6 +42,6 @@ namespace NetComLibrary
         public static extern NetComError DestroyServer(uint id);
 
         [DllImport(DllName, EntryPoint = "SetLogCallbackManaged", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void SetLogCallback(LogCallbackDelegate id);
+        public static extern void SetLogCallback(LogCallbackDelegate callback);
     }
 }
