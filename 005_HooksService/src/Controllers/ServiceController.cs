@@ -186,17 +186,17 @@ namespace HooksService.Controllers
             }
 
             var splParams = UnfoldParams(param);
-            string p1 = splParams[0];
-            string p2 = string.Empty;
+            string user = splParams[0];
+            string dontShowAgain = string.Empty;
 
             if (splParams.Length > 1)
             {
-                p2 = splParams[1];
+                dontShowAgain = splParams[1];
             }
 
             try
             {
-                serviceModel.InstallLatestClick(p1, p2);
+                serviceModel.InstallLatestClick(user, dontShowAgain);
             }
             catch(Exception exc)
             {
@@ -217,17 +217,17 @@ namespace HooksService.Controllers
             this.serviceLog.LogInfo("LaunchClickWithParam called with param: " + param);
 
             var splParams = UnfoldParams(param);
-            string p1 = splParams[0];
-            string p2 = string.Empty;
+            string user = splParams[0];
+            string launchParam = string.Empty;
 
             if (splParams.Length > 1)
             {
-                p2 = splParams[1];
+                launchParam = splParams[1];
             }
 
             try
             {
-                serviceModel.LaunchClickWithParam(p1, p2);
+                serviceModel.LaunchClickWithParam(user, launchParam);
             }
             catch(Exception exc)
             {
@@ -266,18 +266,18 @@ namespace HooksService.Controllers
             this.serviceLog.LogInfo("SetPreviewStatus called with params: " + param);
 
             var splParams = UnfoldParams(param);
-            string p1 = splParams[0];
-            string p2 = string.Empty;
+            string user = splParams[0];
+            string previewStatus = string.Empty;
 
             if (splParams.Length > 1)
             {
-                p2 = splParams[1];
+                previewStatus = splParams[1];
             }
 
 
             try
             {
-                return serviceModel.SetPreviewStatus(p1, p2);
+                return serviceModel.SetPreviewStatus(user, previewStatus);
 
             }
             catch (Exception exc)
