@@ -304,8 +304,7 @@ namespace HooksService.Controllers
                 return new string[] { string.Empty, input };
             }
             var ret = input.Split(new[] { paramSep }, StringSplitOptions.None);
-            string valestr = string.Join(", ", ret);
-            serviceLog.LogInfo("Unfold:" + valestr);
+            serviceLog.LogInfo("Unfold:" + string.Join(", ", ret));
             return ret;
         }
 
