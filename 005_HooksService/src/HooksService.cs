@@ -40,7 +40,7 @@ namespace HooksService
             var pathWrapper = new PathWrapper();
             var procWrapper = new ProcessWrapper();
 
-            var jh = new JsonHelper();
+            var jsonHelper = new JsonHelper();
             var xmlMan = new XmlManager();
             var fileMan = new FileManager(fileWrapper, dirWrapper, pathWrapper, envWrapper);
             var confMan = new ConfigManager(fileMan, xmlMan, configFolder, configFile);
@@ -52,19 +52,19 @@ namespace HooksService
             var identityMan = new IdentityManager(logger, kernel32, advapi);
             var launchMan = new LaunchManager(logger, advapi, userenv, kernel32, identityMan);
             var versionCheck = new ClickVersionChecker(regWrapper, identityMan);
-            var installer = new ClickDownloader(logger, launchMan, envWrapper, identityMan);
+            var downloader = new ClickDownloader(logger, launchMan, envWrapper, identityMan);
             var launcher = new ClickLauncher(logger, launchMan);
-            var productStatusChecker = new PreviewStatusChecker(fileMan, envWrapper, identityMan, jh, logger);
-            var swlsManager = new SWLSManager(httpWrapper, jh);
-            var installerAgainChecker = new DontShowDownloaderAgainChecker(identityMan, logger, envWrapper, fileWrapper);
+            var previewStatusChecker = new PreviewStatusChecker(fileMan, envWrapper, identityMan, jsonHelper, logger);
+            var swlsManager = new SWLSManager(httpWrapper, jsonHelper);
+            var dontShowAgainChecker = new DontShowDownloaderAgainChecker(identityMan, logger, envWrapper, fileWrapper);
 
 
             var model = new ServiceModel(versionCheck,
-                                         installer,
+                                         downloader,
                                          launcher,
                                          swlsManager,
-                                         productStatusChecker,
-                                         installerAgainChecker);
+                                         previewStatusChecker,
+                                         dontShowAgainChecker);
 
             confMan.LoadConfig();
             LogLevel loglevel = confMan.ParseLevel(confMan.GetConfigValue("LogLevel"));
