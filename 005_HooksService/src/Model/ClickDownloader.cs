@@ -25,7 +25,7 @@ namespace HooksService.Model
         public void RunDownloader(string user, string param)
         {
             var dir = @".\";
-            var uri = "hpclkdwn.hpse" + (String.IsNullOrWhiteSpace(param) ? String.Empty : " " + QuoteArgument(param.Trim()));
+            var commandLine = "hpclkdwn.hpse" + (String.IsNullOrWhiteSpace(param) ? String.Empty : " " + QuoteArgument(param.Trim()));
 
             try
             {
@@ -45,7 +45,7 @@ namespace HooksService.Model
             try
             {
                 this.logger.LogInfo("Running downloader as user at location: " + dir);
-                this.impersonation.LaunchCommandAsUser(user, uri, dir, true);
+                this.impersonation.LaunchCommandAsUser(user, commandLine, dir, true);
             }
             catch (Exception ex)
             {
