@@ -22,11 +22,11 @@ namespace HooksService.Model
             {
                 string version = null;
 
-                using (IWindowsIdentity i = identity.TryGetUserIdentity(user))
+                using (IWindowsIdentity userIdentity = identity.TryGetUserIdentity(user))
                 {
-                    if (null != i)
+                    if (null != userIdentity)
                     {
-                        string sid = i.GetSID();
+                        string sid = userIdentity.GetSID();
                         string path = $"HKEY_USERS\\{sid}\\Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\hpclick";
 
                         version = (string) this.registry.GetValue(path, "DisplayVersion", null);

@@ -6,8 +6,8 @@ namespace HooksService.Model.Interfaces
     public interface IVersionChecker
     {
         /// <summary>
-        /// Looks up a version for the user identified by the given security identifier.
+        /// Looks up a version for the given user.
         /// </summary>
-        string CheckVersion(string sid);
+        string CheckVersion(string user);
     }
 }
