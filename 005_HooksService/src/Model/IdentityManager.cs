@@ -168,7 +168,7 @@ namespace HooksService.Model
                 try
                 {
                     // get primary token for explorer
-                    if (!advapi32.DuplicateTokenEx(tokenHandle, 0xF01FF, ref securityAttributes, (int) Userenv.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
+                    if (!advapi32.DuplicateTokenEx(tokenHandle, Userenv.TOKEN_ALL_ACCESS, ref securityAttributes, (int) Userenv.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation,
                         (int) Userenv.TOKEN_TYPE.TokenPrimary, ref primaryToken))
                     {
                         throw new Win32Exception(Marshal.GetLastWin32Error(), "DuplicateTokenEx failed");

@@ -119,7 +119,7 @@ namespace HooksService.Model
 
             startInfo.cb = Marshal.SizeOf(startInfo);
             startInfo.lpDesktop = WINSTA0_DEFAULT;
-            startInfo.dwFlags = 0x41;
+            startInfo.dwFlags = STARTF_USESHOWWINDOW | STARTF_FORCEONFEEDBACK;
             startInfo.wShowWindow = (short) (show?SW_SHOW:SW_HIDE);
 
             PROCESS_INFORMATION procInfo;
