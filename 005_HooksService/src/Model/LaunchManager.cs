@@ -120,7 +120,7 @@ namespace HooksService.Model
             startInfo.cb = Marshal.SizeOf(startInfo);
             startInfo.lpDesktop = WINSTA0_DEFAULT;
             startInfo.dwFlags = STARTF_USESHOWWINDOW | STARTF_FORCEONFEEDBACK;
-            startInfo.wShowWindow = (short) (show?SW_SHOW:SW_HIDE);
+            startInfo.wShowWindow = show?SW_SHOW:SW_HIDE;
 
             PROCESS_INFORMATION procInfo;
 
