@@ -119,8 +119,8 @@ namespace HooksService.Model
 
             startInfo.cb = Marshal.SizeOf(startInfo);
             startInfo.lpDesktop = WINSTA0_DEFAULT;
-            startInfo.dwFlags = 0x41;
-            startInfo.wShowWindow = (short) (show?SW_SHOW:SW_HIDE);
+            startInfo.dwFlags = STARTF_USESHOWWINDOW | STARTF_FORCEONFEEDBACK;
+            startInfo.wShowWindow = show?SW_SHOW:SW_HIDE;
 
             PROCESS_INFORMATION procInfo;
 
