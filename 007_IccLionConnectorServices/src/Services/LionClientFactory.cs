@@ -38,12 +38,11 @@ namespace IccLionConnector.Services
         private BasicHttpBinding GetBinding()
         {
             // Security mode None means plain HTTP with no transport or message security.
-            var basicHttpBinding = new BasicHttpBinding(BasicHttpSecurityMode.None)
+            return new BasicHttpBinding(BasicHttpSecurityMode.None)
             {
                 MaxReceivedMessageSize = 2147483647,
                 OpenTimeout = TimeSpan.FromMilliseconds(m_constants.WebserviceTimeOut)
             };
-            return basicHttpBinding;
         }
     }
 }
