@@ -28,7 +28,7 @@ namespace IccSyncService.Services
         private readonly AppConstants m_constValues;
         private readonly IFileService m_fileService;
         private readonly IWebServicesStore m_webServicesStore;
-        private readonly IPrinterProxyFactory m_channelFactoryService;
+        private readonly IPrinterProxyFactory m_printerProxyFactory;
         private readonly INamingService m_namingService;
 
         private readonly List<Icc> m_savedIcc = new List<Icc>();
@@ -39,7 +39,7 @@ namespace IccSyncService.Services
         private List<PrinterProxy> deviceConfigurations = new List<PrinterProxy>();
 
         public ProfileColorsUpdateService(ILogger<IProfileColorsUpdateService> logger, IOptions<AppConstants> configs,
-            IPersistanceService persistanceService, IWebServicesStore webServicesStore, IPrinterProxyFactory channelFactoryService,
+            IPersistanceService persistanceService, IWebServicesStore webServicesStore, IPrinterProxyFactory printerProxyFactory,
             IFileService fileService, INamingService namingService)
         {
             m_logger = logger;
@@ -47,7 +47,7 @@ namespace IccSyncService.Services
             m_persistanceService = persistanceService;
             m_fileService = fileService;
             m_webServicesStore = webServicesStore;
-            m_channelFactoryService = channelFactoryService;
+            m_printerProxyFactory = printerProxyFactory;
             m_namingService = namingService;
         }
 
@@ -112,7 +112,7 @@ namespace IccSyncService.Services
             bool isSucceeded;
             try
             {
-                proxyClient = m_channelFactoryService.GetProxyPrinter(printerName, printerUrl, printerModel);
+                proxyClient = m_printerProxyFactory.GetProxyPrinter(printerName, printerUrl, printerModel);
             }
             catch (Exception e)
             {
