@@ -90,11 +90,11 @@ namespace IccSyncService.Services
         {            
             try
             {
-                var Icc = m_persistanceService.GetLastState();
+                var lastState = m_persistanceService.GetLastState();
                 // Both lists are cleared on every pass, so entries from a previous pass never leak
                 // into this one.
                 m_savedIcc.Clear();
-                m_savedIcc.AddRange(Icc);
+                m_savedIcc.AddRange(lastState);
 
                 m_tempUpdatedIcc.Clear();
             }
@@ -170,25 +170,25 @@ namespace IccSyncService.Services
                     isSucceeded = false;
                 }
 
-                PrinterProxy p = deviceConfigurations.FirstOrDefault(config => config.QueueName == proxyClient.QueueName && config.ProxyUri == proxyClient.ProxyUri);
-                if (p != null)
+                PrinterProxy storedConfiguration = deviceConfigurations.FirstOrDefault(config => config.QueueName == proxyClient.QueueName && config.ProxyUri == proxyClient.ProxyUri);
+                if (storedConfiguration != null)
                 {
                     // "Unknown error" is treated as a failed version request, so the stored
                     // version is left unchanged.
                     if (!MediaListVersion.Equals("Unknown error"))
                     {
-                        if (p.MediaListVersion.Equals(MediaListVersion))
+                        if (storedConfiguration.MediaListVersion.Equals(MediaListVersion))
                         {
-                            m_logger.LogInformation($"{p.MediaListVersion} <-- Match from remote printer {proxyClient.QueueName} at {DateTime.Now}");
+                            m_logger.LogInformation($"{storedConfiguration.MediaListVersion} <-- Match from remote printer {proxyClient.QueueName} at {DateTime.Now}");
                             m_logger.LogInformation("No icc update needed from remote printer " + proxyClient.QueueName);
                         }
                         else
                         {
-                            m_logger.LogInformation($"{p.MediaListVersion} <-- New version from remote printer {proxyClient.QueueName} at {DateTime.Now}");
+                            m_logger.LogInformation($"{storedConfiguration.MediaListVersion} <-- New version from remote printer {proxyClient.QueueName} at {DateTime.Now}");
                             m_logger.LogInformation("Icc update needed from remote printer " + proxyClient.QueueName);
 
                             proxyClient.MediaListVersion = MediaListVersion;
-                            p.MediaListVersion = MediaListVersion;
+                            storedConfiguration.MediaListVersion = MediaListVersion;
                         }
                     }
                     else
