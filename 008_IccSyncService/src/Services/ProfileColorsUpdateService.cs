@@ -81,8 +81,7 @@ namespace IccSyncService.Services
             }
             else
             {
-                string[] splitted = input.Split(new string[] { separator }, StringSplitOptions.None);
-                return splitted;
+                return input.Split(new string[] { separator }, StringSplitOptions.None);
             }
         }
         
