@@ -11,7 +11,7 @@ namespace IccSyncService.Contracts
         List<Icc> GetLastState();
         bool IsProfileNeedUpdate(Icc a, Icc b);
         bool SaveCurrentState();
-        bool UpdateState(IEnumerable<Icc> UpdatedIcc);
+        bool UpdateState(IEnumerable<Icc> updatedIccList);
         bool BuildInitialRun();
     }
 }

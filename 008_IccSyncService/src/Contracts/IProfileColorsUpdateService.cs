@@ -16,7 +16,7 @@ namespace IccSyncService.Contracts
         bool InitProcessUpdate();
         bool ExecuteProcessUpdate(string printerName, string printerUrl, string printerModel);
         bool EndProcessUpdate();
-        IEnumerable<Icc> UpdateWindowsProfiles(PrinterProxy _proxy, IEnumerable<CommonProfile> profiles);
+        IEnumerable<Icc> UpdateWindowsProfiles(PrinterProxy printerProxy, IEnumerable<CommonProfile> profiles);
         Icc GetIcc(string queueName, CommonProfile profile);
     }
 }
