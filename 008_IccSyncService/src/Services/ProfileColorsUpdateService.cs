@@ -28,7 +28,7 @@ namespace IccSyncService.Services
         private readonly AppConstants m_constValues;
         private readonly IFileService m_fileService;
         private readonly IWebServicesStore m_webServicesStore;
-        private readonly IPrinterProxyFactory m_channelFactoryService;
+        private readonly IPrinterProxyFactory m_printerProxyFactory;
         private readonly INamingService m_namingService;
 
         private readonly List<Icc> m_savedIcc = new List<Icc>();
@@ -39,7 +39,7 @@ namespace IccSyncService.Services
         private List<PrinterProxy> deviceConfigurations = new List<PrinterProxy>();
 
         public ProfileColorsUpdateService(ILogger<IProfileColorsUpdateService> logger, IOptions<AppConstants> configs,
-            IPersistanceService persistanceService, IWebServicesStore webServicesStore, IPrinterProxyFactory channelFactoryService,
+            IPersistanceService persistanceService, IWebServicesStore webServicesStore, IPrinterProxyFactory printerProxyFactory,
             IFileService fileService, INamingService namingService)
         {
             m_logger = logger;
@@ -47,7 +47,7 @@ namespace IccSyncService.Services
             m_persistanceService = persistanceService;
             m_fileService = fileService;
             m_webServicesStore = webServicesStore;
-            m_channelFactoryService = channelFactoryService;
+            m_printerProxyFactory = printerProxyFactory;
             m_namingService = namingService;
         }
 
@@ -81,8 +81,7 @@ namespace IccSyncService.Services
             }
             else
             {
-                string[] splitted = input.Split(new string[] { separator }, StringSplitOptions.None);
-                return splitted;
+                return input.Split(new string[] { separator }, StringSplitOptions.None);
             }
         }
         
@@ -90,11 +89,11 @@ namespace IccSyncService.Services
         {            
             try
             {
-                var Icc = m_persistanceService.GetLastState();
+                var lastState = m_persistanceService.GetLastState();
                 // Both lists are cleared on every pass, so entries from a previous pass never leak
                 // into this one.
                 m_savedIcc.Clear();
-                m_savedIcc.AddRange(Icc);
+                m_savedIcc.AddRange(lastState);
 
                 m_tempUpdatedIcc.Clear();
             }
@@ -112,7 +111,7 @@ namespace IccSyncService.Services
             bool isSucceeded;
             try
             {
-                proxyClient = m_channelFactoryService.GetProxyPrinter(printerName, printerUrl, printerModel);
+                proxyClient = m_printerProxyFactory.GetProxyPrinter(printerName, printerUrl, printerModel);
             }
             catch (Exception e)
             {
@@ -170,25 +169,25 @@ namespace IccSyncService.Services
                     isSucceeded = false;
                 }
 
-                PrinterProxy p = deviceConfigurations.FirstOrDefault(config => config.QueueName == proxyClient.QueueName && config.ProxyUri == proxyClient.ProxyUri);
-                if (p != null)
+                PrinterProxy storedConfiguration = deviceConfigurations.FirstOrDefault(config => config.QueueName == proxyClient.QueueName && config.ProxyUri == proxyClient.ProxyUri);
+                if (storedConfiguration != null)
                 {
                     // "Unknown error" is treated as a failed version request, so the stored
                     // version is left unchanged.
                     if (!MediaListVersion.Equals("Unknown error"))
                     {
-                        if (p.MediaListVersion.Equals(MediaListVersion))
+                        if (storedConfiguration.MediaListVersion.Equals(MediaListVersion))
                         {
-                            m_logger.LogInformation($"{p.MediaListVersion} <-- Match from remote printer {proxyClient.QueueName} at {DateTime.Now}");
+                            m_logger.LogInformation($"{storedConfiguration.MediaListVersion} <-- Match from remote printer {proxyClient.QueueName} at {DateTime.Now}");
                             m_logger.LogInformation("No icc update needed from remote printer " + proxyClient.QueueName);
                         }
                         else
                         {
-                            m_logger.LogInformation($"{p.MediaListVersion} <-- New version from remote printer {proxyClient.QueueName} at {DateTime.Now}");
+                            m_logger.LogInformation($"{storedConfiguration.MediaListVersion} <-- New version from remote printer {proxyClient.QueueName} at {DateTime.Now}");
                             m_logger.LogInformation("Icc update needed from remote printer " + proxyClient.QueueName);
 
                             proxyClient.MediaListVersion = MediaListVersion;
-                            p.MediaListVersion = MediaListVersion;
+                            storedConfiguration.MediaListVersion = MediaListVersion;
                         }
                     }
                     else
