@@ -143,8 +143,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                                 if (elementToInstall.IsApp && isPrinterDriverInstalled)
                                 {
-                                    RegisterAppUninstallCommand((InstallConfigurationBase)elementToInstall);
-                                    RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToInstall);
+                                    RegisterAppUninstallCommand(elementToInstall);
+                                    RegisterAppIntegratedInstallation(elementToInstall);
                                     // The app registers the hppreview protocol while it installs,
                                     // so the launch is tried only after the registry key shows up,
                                     // which avoids a shell error for an unknown scheme.
@@ -178,12 +178,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             {
                                 if (elementToInstall.IsDriver)
                                 {
-                                    RegisterDriversInstalled((InstallConfigurationBase)elementToInstall);
+                                    RegisterDriversInstalled(elementToInstall);
                                 }
                                 else if (elementToInstall.IsApp)
                                 {
-                                    RegisterAppUninstallCommand((InstallConfigurationBase)elementToInstall);
-                                    RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToInstall);
+                                    RegisterAppUninstallCommand(elementToInstall);
+                                    RegisterAppIntegratedInstallation(elementToInstall);
                                 }
                             }
                             else
@@ -400,8 +400,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             firstIteration = false;
                         }
 
-                        RegisterAppUninstallCommand((InstallConfigurationBase)elementToUpgrade);
-                        RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToUpgrade);
+                        RegisterAppUninstallCommand(elementToUpgrade);
+                        RegisterAppIntegratedInstallation(elementToUpgrade);
                     }
                     else
                     {
