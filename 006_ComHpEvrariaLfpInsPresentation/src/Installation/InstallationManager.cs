@@ -492,11 +492,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
             foreach (var driverInQueue in printersDriversRegisteredInOS)
             {
-                string driverName = GetInfoRequired(driverInQueue, HPDIIMaintenanceComponentsToInstall.Drivers);
+                string driverId = GetInfoRequired(driverInQueue, HPDIIMaintenanceComponentsToInstall.Drivers);
 
-                if (!string.IsNullOrEmpty(driverName))
+                if (!string.IsNullOrEmpty(driverId))
                 {
-                    OsIdDriver driverToInstall = SelectAnyDriverIdFromConfigFile(driverName);
+                    OsIdDriver driverToInstall = SelectAnyDriverIdFromConfigFile(driverId);
                     RegistryView registryView = RegistryView.Registry32;
                     string archName = string.Empty;
                     // This returns a driver id from the configuration, and that id is compared
@@ -1027,15 +1027,15 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// </summary>
         public static OsIdDriver SelectAnyDriverIdFromConfigFile(string driverId)
         {
-            OsIdDriver driverIdString = null;
+            OsIdDriver osDriver = null;
 
             try
             {
-                var driverIdFromConfig = ConfigManager.ConfigData.DriverList.Single(x => string.Equals(x.Id, driverId, StringComparison.OrdinalIgnoreCase));
+                var driverFromConfig = ConfigManager.ConfigData.DriverList.Single(x => string.Equals(x.Id, driverId, StringComparison.OrdinalIgnoreCase));
 
-                if (driverIdFromConfig != null && driverIdFromConfig.OSList.Count > 0)
+                if (driverFromConfig != null && driverFromConfig.OSList.Count > 0)
                 {
-                    driverIdString = driverIdFromConfig.OSList.Single((x) => string.Equals(x.OSType, ArchitectureOS.ArchitectureValue, StringComparison.OrdinalIgnoreCase) || string.Equals(x.OSType, "All", StringComparison.OrdinalIgnoreCase));
+                    osDriver = driverFromConfig.OSList.Single((x) => string.Equals(x.OSType, ArchitectureOS.ArchitectureValue, StringComparison.OrdinalIgnoreCase) || string.Equals(x.OSType, "All", StringComparison.OrdinalIgnoreCase));
                 }
             }
             catch (InvalidOperationException)
@@ -1047,7 +1047,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:SelectAnyDriverIdFromConfigFile()  ---> We found more than one record matching the criteria.");
             }
 
-            return driverIdString;
+            return osDriver;
         }
 
         /// <summary>
