@@ -586,8 +586,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                 if (typeOfComponent == HPDIIMaintenanceComponentsToInstall.Drivers)
                 {
-                    RefSupportedDriver driverSupported = new RefSupportedDriver();
-                    driverSupported.DriverName = componentId;
                     RefSupportedDriver refSupportedDriver = new RefSupportedDriver();
                     
                     foreach (var sku in ConfigManager.ConfigData.SKUConfigurationList)
@@ -595,7 +593,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         if (string.IsNullOrEmpty(driverId))
                         {
                             refSupportedDriver = sku.SkuOSList.FirstOrDefault((x) => string.Equals(x.OS_Name, OsName, StringComparison.OrdinalIgnoreCase))
-                            ?.RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(driverSupported.DriverName, StringComparison.OrdinalIgnoreCase));
+                            ?.RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(componentId, StringComparison.OrdinalIgnoreCase));
 
                             if (refSupportedDriver != null)
                             {
@@ -1188,8 +1186,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         {
             if (ProcessIsCompletedStatusChanged != null)
             {
-                EventArgs e = new EventArgs();
-                ProcessIsCompletedStatusChanged(this, e);
+                ProcessIsCompletedStatusChanged(this, new EventArgs());
             }
         }
 
