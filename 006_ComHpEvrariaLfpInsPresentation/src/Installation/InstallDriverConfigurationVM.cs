@@ -26,13 +26,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
   [System.Xml.Serialization.XmlType(TypeName = "Driver", Namespace = "")]
   public class InstallDriverConfigurationVM : InstallConfigurationBase
   {
-    // Retray time
-    private const int RetrayTimeDriverInstallingStatus = 4;
+    // Retry time
+    private const int RetryTimeDriverInstallingStatus = 4;
     /// <summary>
     /// Pause lengths handed to WaitForSpecifiedTime. Uninstall uses the shorter one; install and
     /// upgrade share the longer one.
     /// </summary>
-    private const int RetrayTimeDriverUninstallingStatus = 2;
+    private const int RetryTimeDriverUninstallingStatus = 2;
 
     public InstallDriverConfigurationVM()
     {
@@ -55,7 +55,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       {
         ProcessStatus = HPDIICheckProcessStatus.ProcessInProgress;
         LaunchInstallationProcessEvent();
-        WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
+        WaitForSpecifiedTime(RetryTimeDriverInstallingStatus);
 
         result = StartDriversInstallation(isUsbPrinter);
 
@@ -71,7 +71,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
         }
 
-        WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
+        WaitForSpecifiedTime(RetryTimeDriverInstallingStatus);
       }
 
       // This event fires on both paths, so the final status always reaches the listeners.
@@ -95,13 +95,13 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
       {
         ProcessStatus = HPDIICheckProcessStatus.ProcessInProgress;
         LaunchInstallationProcessEvent();
-        WaitForSpecifiedTime(RetrayTimeDriverUninstallingStatus);
+        WaitForSpecifiedTime(RetryTimeDriverUninstallingStatus);
 
         result = StartDriversUninstallation();
         ProcessStatus = result == HPDIIProcessError.Success ? 
           HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
-        WaitForSpecifiedTime(RetrayTimeDriverUninstallingStatus);
+        WaitForSpecifiedTime(RetryTimeDriverUninstallingStatus);
       }
 
       LaunchInstallationProcessEvent();
@@ -119,14 +119,14 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
       ProcessStatus = HPDIICheckProcessStatus.ProcessInProgress;
       LaunchInstallationProcessEvent();
-      WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
+      WaitForSpecifiedTime(RetryTimeDriverInstallingStatus);
 
       result = StartDriversUpgrade();
       ProcessStatus = result == HPDIIProcessError.Success ? 
         HPDIICheckProcessStatus.ProcessReadyCompleted : HPDIICheckProcessStatus.ProcessFailedCompleted;
 
       LaunchInstallationProcessEvent();
-      WaitForSpecifiedTime(RetrayTimeDriverInstallingStatus);
+      WaitForSpecifiedTime(RetryTimeDriverInstallingStatus);
 
       return result;
     }
@@ -264,11 +264,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
           foreach (var subKey in keyOfPrinters.GetSubKeyNames())
           {
             string printerPath = keyPath + "\\" + subKey;
-            string separator = subKey;
+            string queueName = subKey;
             string driverInUse = HPDesignjetModifyRegistry.ExistRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine) ? HPDesignjetModifyRegistry.ReadRegisterEntry("Printer Driver", printerPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine, RegistryView.Registry32).ToString() : string.Empty;
             string driverInUseDevice = InstallationManager.GetInfoRequired(driverInUse, HPDIIMaintenanceComponentsToInstall.Drivers);
 
-            if (!string.IsNullOrEmpty(separator) && !string.IsNullOrEmpty(driverInUse) && !string.IsNullOrEmpty(driverInUseDevice))
+            if (!string.IsNullOrEmpty(queueName) && !string.IsNullOrEmpty(driverInUse) && !string.IsNullOrEmpty(driverInUseDevice))
             {
               // If this driver is using by other printer, we don't remove the driver. Only remove the queue.
               if (driverInUseDevice.Equals(Id.ToString(), StringComparison.OrdinalIgnoreCase))
@@ -276,7 +276,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Info("InstallDriverConfigurationVM:StartDriversUninstallation()  ---> Deleting Queue");
                 // The queue is deleted before the driver, because a driver that a queue still
                 // references cannot be removed.
-                queueManager.DeleteQueuePrinter(separator);
+                queueManager.DeleteQueuePrinter(queueName);
 
                 // Fixed three-second wait after deleting the queue, before the driver is checked.
                 System.Threading.Thread.Sleep(3000);
@@ -289,7 +289,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 }
                 else if (queueManager.IsDriverInUse(driverInUse))
                 {
-                  HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:StartDriversUninstallation()  ---> Driver: {separator} IN USE");
+                  HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:StartDriversUninstallation()  ---> Driver: {queueName} IN USE");
                 }
                 else
                 {
@@ -318,7 +318,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 }
                 
                 // The installer record is removed whether or not the driver was deleted.
-                UnRegisterQueueUnInstalled(separator);
+                UnRegisterQueueUnInstalled(queueName);
               }
             }
           }
@@ -334,17 +334,17 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
               // deletions made above.
               var listPrinters = keyOfPrinters.GetSubKeyNames();
 
-              foreach(var p in listPrinters)
+              foreach(var printer in listPrinters)
               {
-                HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {p} will be deleted because it is not supported by this version of installer.");
-                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(p,
+                HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {printer} will be deleted because it is not supported by this version of installer.");
+                if (HPDesignjetModifyRegistry.DeleteKeyTreeRegister(printer,
                      keyPath, HPDesignjetTypeOfRegistryBase.HKeyLocalMachine))
                 {
-                  HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {p} deleted in key Path: {keyPath} --> Sucessfully");
+                  HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled() ---> Key: {printer} deleted in key Path: {keyPath} --> Sucessfully");
                 }
                 else
                 {
-                  HPDIntegratedInstallerLogger.Logger.Error($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled()  ---> ERROR Deleting Key {p} in key Path: {keyPath}");
+                  HPDIntegratedInstallerLogger.Logger.Error($"InstallDriverConfigurationVM:UnRegisterQueueUnInstalled()  ---> ERROR Deleting Key {printer} in key Path: {keyPath}");
                 }
               }
             }
