@@ -171,8 +171,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
           string fileToInstall = Path.Combine(parentFolder.FullName, FilePath);                                         
           string pathService = Path.Combine(parentFolder.FullName, ExtensionFilePath);                                         
 
-          var ip = Address;
-
           HPDIntegratedInstallerLogger.Logger.Info($"InstallDriverConfigurationVM:StartDriversInstallation() ---> Start install driver at path{fileToInstall}");
 
           try
@@ -193,7 +191,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                   WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                   WindowStyle = ProcessWindowStyle.Hidden,
                   Arguments = $"-pathservice \"{pathService}\" -pathpsa \"{fileToInstall}\"" +
-                  (isUsbPrinter ? " -usb true" : $@" -ip {ip} " + "-dns" + " \"" + DisplayName?.Replace("\"", "\\\"") + "\"")
+                  (isUsbPrinter ? " -usb true" : $@" -ip {Address} " + "-dns" + " \"" + DisplayName?.Replace("\"", "\\\"") + "\"")
                 };
 
                 using (var process = new Process { StartInfo = processStartInfo })
