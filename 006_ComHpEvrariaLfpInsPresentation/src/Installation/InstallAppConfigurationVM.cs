@@ -257,12 +257,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
             HPDIntegratedInstallerLogger.Logger.Info("InstallAppConfigurationVM:LaunchAppProcess() ---> BEGIN");
             HPDIIProcessError resultProcess = HPDIIProcessError.Error;
             Process installer = null;
-            string[] array = this.FilePath.Split('\\');
+            string[] pathParts = this.FilePath.Split('\\');
 
-            string name = array[array.Length - 1]; // .exe is required
+            string name = pathParts[pathParts.Length - 1]; // .exe is required
             // Strips the last four characters, assuming a ".exe" extension, to get the process
             // name; a name shorter than four characters throws before the try block.
-            string arg = name.Substring(0, name.Length - 4);
+            string processName = name.Substring(0, name.Length - 4);
 
             try
             {
@@ -280,7 +280,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         installer.StartInfo.RedirectStandardOutput = false;
                         installer.Start();
 
-                        HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Starting process {arg}");
+                        HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Starting process {processName}");
 
                         //----------------------------------------------
                         //ExitCode: Get the return code from the process
@@ -302,10 +302,10 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             do
                             {
                                 Thread.Sleep(3000);
-                                processList = Process.GetProcessesByName(arg);
+                                processList = Process.GetProcessesByName(processName);
                                 if (processList.Length == 0)
                                 {
-                                    HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {arg} not found. Retry {retry}");
+                                    HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {processName} not found. Retry {retry}");
                                     retry++;
                                 }
                             } while ((processList.Length == 0) && (retry < MaxRetriesAppInstalling));
@@ -325,7 +325,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             }
                             else
                             {
-                                HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {arg} not found. Maximum number of retries reached.");
+                                HPDIntegratedInstallerLogger.Logger.Debug($"InstallAppConfigurationVM:LaunchAppProcess() ---> Process {processName} not found. Maximum number of retries reached.");
                                 this.internalResult = CommandResultCode.InternalError;
                             }
                         }
