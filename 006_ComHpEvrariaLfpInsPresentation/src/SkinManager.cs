@@ -160,17 +160,17 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
 
         private static void ApplySkinDependencies(ISkin skin, ResourceDictionary dictionary)
         {
-            foreach (var dependencyName in skin.Dependencies)
+            foreach (var dependency in skin.Dependencies)
             {
-                ApplySkin(dependencyName, dictionary);
+                ApplySkin(dependency, dictionary);
             }
         }
 
         private static void ReleaseSkinDependencies(ISkin skin, ResourceDictionary dictionary)
         {
-            foreach (var dependencyName in skin.Dependencies)
+            foreach (var dependency in skin.Dependencies)
             {
-                ReleaseSkin(dependencyName, dictionary);
+                ReleaseSkin(dependency, dictionary);
             }
         }
 
@@ -184,9 +184,9 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
         {
             string[] configFiles = Directory.GetFiles(skinsPath, "*.skin.cfg");
 
-            foreach (string skin in configFiles)
+            foreach (string configFile in configFiles)
             {
-                var skinInstance = new Skin(new Uri(new Uri(skin).AbsoluteUri));
+                var skinInstance = new Skin(new Uri(new Uri(configFile).AbsoluteUri));
                 string skinKey = CompoundSkinIdentifier(skinInstance);
 
                 if (!IsTheSkinAddedPreviously(skinKey))
