@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows;
 
 namespace Com.Hp.Evraria.Lfp.Ins.Presentation
@@ -176,8 +175,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
 
         private static string CompoundSkinIdentifier(ISkin skin)
         {
-            var bf = new StringBuilder(skin.Name + SkinIdSeparator + skin.VersionNumber);
-            return bf.ToString();
+            return skin.Name + SkinIdSeparator + skin.VersionNumber;
         }
 
         private void Discovery(string skinsPath)
