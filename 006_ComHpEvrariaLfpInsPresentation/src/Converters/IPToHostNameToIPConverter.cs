@@ -22,20 +22,20 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Converters
             // string.
             if (targetType == typeof(string) && parameter != null)
             {
-                HPAddressTypeValidator hPType = HPDesignjetUtilityValidator.ValidateAddress(value.ToString());
+                HPAddressTypeValidator addressType = HPDesignjetUtilityValidator.ValidateAddress(value.ToString());
                 string result = value.ToString();
 
                 // Only an IPv4 or IPv6 address is resolved to a host name, and only a host name is
                 // resolved to an IP; other pairings return the input unchanged.
                 if
                 (
-                    (hPType == HPAddressTypeValidator.IPV4 || hPType == HPAddressTypeValidator.IPV6)
+                    (addressType == HPAddressTypeValidator.IPV4 || addressType == HPAddressTypeValidator.IPV6)
                     && parameter.ToString() == "HostName"
                 )
                 {
                     result = HPDesignjetUtilityValidator.GetHostNameFromIP(value.ToString());
                 }
-                else if (hPType == HPAddressTypeValidator.HostName && parameter.ToString() == "IP")
+                else if (addressType == HPAddressTypeValidator.HostName && parameter.ToString() == "IP")
                 {
                     result = HPDesignjetUtilityValidator.GetIPFromHost(value.ToString());
                 }
