@@ -22,7 +22,7 @@ namespace PelriRix.Model
         /// </summary>
         #region Fields
         private Uri url;
-        private string fileStreamString;
+        private string downloadedFileName;
         private int swClickSize;
         private readonly string swlsBase = @"https://software-updates.example/ediags/solutions/software/v4";
         private readonly string client = "LFP-INST";
@@ -161,8 +161,8 @@ namespace PelriRix.Model
                 Version maxVersion = componentsDictionary.Max(x => x.Key) ?? componentsDictionary.Keys.First();
                 this.url = new Uri(componentsDictionary[maxVersion]);
 
-                fileStreamString = string.Format("{0}-Setup-{1}.exe", component.Id, maxVersion);
-                isDownloadSucceed = this.Download(downloadPath + "\\" + this.fileStreamString , component);
+                downloadedFileName = string.Format("{0}-Setup-{1}.exe", component.Id, maxVersion);
+                isDownloadSucceed = this.Download(downloadPath + "\\" + this.downloadedFileName , component);
                
             }
             return isDownloadSucceed;
@@ -276,7 +276,7 @@ namespace PelriRix.Model
 
         public string GetDownloadedFileName()
         {
-            return this.fileStreamString;
+            return this.downloadedFileName;
         }
     }   
 }
