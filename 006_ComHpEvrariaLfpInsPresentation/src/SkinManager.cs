@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows;
 
 namespace Com.Hp.Evraria.Lfp.Ins.Presentation
@@ -160,33 +159,32 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation
 
         private static void ApplySkinDependencies(ISkin skin, ResourceDictionary dictionary)
         {
-            foreach (var dependencyName in skin.Dependencies)
+            foreach (var dependency in skin.Dependencies)
             {
-                ApplySkin(dependencyName, dictionary);
+                ApplySkin(dependency, dictionary);
             }
         }
 
         private static void ReleaseSkinDependencies(ISkin skin, ResourceDictionary dictionary)
         {
-            foreach (var dependencyName in skin.Dependencies)
+            foreach (var dependency in skin.Dependencies)
             {
-                ReleaseSkin(dependencyName, dictionary);
+                ReleaseSkin(dependency, dictionary);
             }
         }
 
         private static string CompoundSkinIdentifier(ISkin skin)
         {
-            var bf = new StringBuilder(skin.Name + SkinIdSeparator + skin.VersionNumber);
-            return bf.ToString();
+            return skin.Name + SkinIdSeparator + skin.VersionNumber;
         }
 
         private void Discovery(string skinsPath)
         {
             string[] configFiles = Directory.GetFiles(skinsPath, "*.skin.cfg");
 
-            foreach (string skin in configFiles)
+            foreach (string configFile in configFiles)
             {
-                var skinInstance = new Skin(new Uri(new Uri(skin).AbsoluteUri));
+                var skinInstance = new Skin(new Uri(new Uri(configFile).AbsoluteUri));
                 string skinKey = CompoundSkinIdentifier(skinInstance);
 
                 if (!IsTheSkinAddedPreviously(skinKey))

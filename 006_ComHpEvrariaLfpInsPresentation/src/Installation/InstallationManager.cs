@@ -143,8 +143,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                                 if (elementToInstall.IsApp && isPrinterDriverInstalled)
                                 {
-                                    RegisterAppUninstallCommand((InstallConfigurationBase)elementToInstall);
-                                    RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToInstall);
+                                    RegisterAppUninstallCommand(elementToInstall);
+                                    RegisterAppIntegratedInstallation(elementToInstall);
                                     // The app registers the hppreview protocol while it installs,
                                     // so the launch is tried only after the registry key shows up,
                                     // which avoids a shell error for an unknown scheme.
@@ -178,12 +178,12 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             {
                                 if (elementToInstall.IsDriver)
                                 {
-                                    RegisterDriversInstalled((InstallConfigurationBase)elementToInstall);
+                                    RegisterDriversInstalled(elementToInstall);
                                 }
                                 else if (elementToInstall.IsApp)
                                 {
-                                    RegisterAppUninstallCommand((InstallConfigurationBase)elementToInstall);
-                                    RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToInstall);
+                                    RegisterAppUninstallCommand(elementToInstall);
+                                    RegisterAppIntegratedInstallation(elementToInstall);
                                 }
                             }
                             else
@@ -400,8 +400,8 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                             firstIteration = false;
                         }
 
-                        RegisterAppUninstallCommand((InstallConfigurationBase)elementToUpgrade);
-                        RegisterAppIntegratedInstallation((InstallConfigurationBase)elementToUpgrade);
+                        RegisterAppUninstallCommand(elementToUpgrade);
+                        RegisterAppIntegratedInstallation(elementToUpgrade);
                     }
                     else
                     {
@@ -492,11 +492,11 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
             foreach (var driverInQueue in printersDriversRegisteredInOS)
             {
-                string driverName = GetInfoRequired(driverInQueue, HPDIIMaintenanceComponentsToInstall.Drivers);
+                string driverId = GetInfoRequired(driverInQueue, HPDIIMaintenanceComponentsToInstall.Drivers);
 
-                if (!string.IsNullOrEmpty(driverName))
+                if (!string.IsNullOrEmpty(driverId))
                 {
-                    OsIdDriver driverToInstall = SelectAnyDriverIdFromConfigFile(driverName);
+                    OsIdDriver driverToInstall = SelectAnyDriverIdFromConfigFile(driverId);
                     RegistryView registryView = RegistryView.Registry32;
                     string archName = string.Empty;
                     // This returns a driver id from the configuration, and that id is compared
@@ -586,8 +586,6 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
 
                 if (typeOfComponent == HPDIIMaintenanceComponentsToInstall.Drivers)
                 {
-                    RefSupportedDriver driverSupported = new RefSupportedDriver();
-                    driverSupported.DriverName = componentId;
                     RefSupportedDriver refSupportedDriver = new RefSupportedDriver();
                     
                     foreach (var sku in ConfigManager.ConfigData.SKUConfigurationList)
@@ -595,7 +593,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                         if (string.IsNullOrEmpty(driverId))
                         {
                             refSupportedDriver = sku.SkuOSList.FirstOrDefault((x) => string.Equals(x.OS_Name, OsName, StringComparison.OrdinalIgnoreCase))
-                            ?.RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(driverSupported.DriverName, StringComparison.OrdinalIgnoreCase));
+                            ?.RefSupportedDriverList.FirstOrDefault((x) => x.DriverName.Equals(componentId, StringComparison.OrdinalIgnoreCase));
 
                             if (refSupportedDriver != null)
                             {
@@ -1027,15 +1025,15 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         /// </summary>
         public static OsIdDriver SelectAnyDriverIdFromConfigFile(string driverId)
         {
-            OsIdDriver driverIdString = null;
+            OsIdDriver osDriver = null;
 
             try
             {
-                var driverIdFromConfig = ConfigManager.ConfigData.DriverList.Single(x => string.Equals(x.Id, driverId, StringComparison.OrdinalIgnoreCase));
+                var driverFromConfig = ConfigManager.ConfigData.DriverList.Single(x => string.Equals(x.Id, driverId, StringComparison.OrdinalIgnoreCase));
 
-                if (driverIdFromConfig != null && driverIdFromConfig.OSList.Count > 0)
+                if (driverFromConfig != null && driverFromConfig.OSList.Count > 0)
                 {
-                    driverIdString = driverIdFromConfig.OSList.Single((x) => string.Equals(x.OSType, ArchitectureOS.ArchitectureValue, StringComparison.OrdinalIgnoreCase) || string.Equals(x.OSType, "All", StringComparison.OrdinalIgnoreCase));
+                    osDriver = driverFromConfig.OSList.Single((x) => string.Equals(x.OSType, ArchitectureOS.ArchitectureValue, StringComparison.OrdinalIgnoreCase) || string.Equals(x.OSType, "All", StringComparison.OrdinalIgnoreCase));
                 }
             }
             catch (InvalidOperationException)
@@ -1047,7 +1045,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
                 HPDIntegratedInstallerLogger.Logger.Error("InstallationManager:SelectAnyDriverIdFromConfigFile()  ---> We found more than one record matching the criteria.");
             }
 
-            return driverIdString;
+            return osDriver;
         }
 
         /// <summary>
@@ -1188,8 +1186,7 @@ namespace Com.Hp.Evraria.Lfp.Ins.Presentation.Installation
         {
             if (ProcessIsCompletedStatusChanged != null)
             {
-                EventArgs e = new EventArgs();
-                ProcessIsCompletedStatusChanged(this, e);
+                ProcessIsCompletedStatusChanged(this, new EventArgs());
             }
         }
 
