@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Xaml;
 using System.Windows;
 using System.Windows.Controls;
